@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class FishScript : MonoBehaviour {
+
+	void OnMouseDown () {
+		FindObjectOfType<OldLadyMain> ().fishClick ();
+	}
+}

@@ -1,0 +1,100 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public class Inventory : MonoBehaviour
+{
+    public List<GameObject> Items;
+    public List<GameObject> SaveItemList;
+    DrawerScript drawer;
+
+    // Start is called before the first frame update
+    void Start()
+    {
+
+        if (FindObjectOfType<DrawerScript>() != null)
+        {
+            drawer = FindObjectOfType<DrawerScript>();
+            addSavedItems();
+            initiateItems();
+        }
+
+        GameObject [] gm = GameObject.FindGameObjectsWithTag("Inventory");
+        if (gm.Length > 1)
+        {
+            Destroy(gameObject);
+        }
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void saveItems()
+    {
+        PlayerPrefs.SetString("SavedItems", "");
+        for (int i = 0; i < SaveItemList.Count; i++)
+        {
+            for (int j = 0; j < Items.Count; j++)
+            {
+                
+                if (SaveItemList[i].name == Items[j].name)
+                {
+                    
+                    PlayerPrefs.SetString("SavedItems", PlayerPrefs.GetString("SavedItems") + i + " ");
+                }
+            }
+        }
+    }
+
+    public void addSavedItems()
+    {
+        
+        if (PlayerPrefs.GetString("SavedItems") != "")
+        {
+            string s = PlayerPrefs.GetString("SavedItems");
+            string[] items = s.Split(' ');
+            for (int i = 0; i < items.Length; i++)
+            {
+                if (items[i] == "")
+                    break;
+                Items.Add(SaveItemList[int.Parse(items[i])]);
+            }
+        }
+        
+    }
+
+    public void initiateItems()
+    {
+        for (int i = 0; i < Items.Count; i++)
+        {
+            drawer.AddItem(Items[i], false);
+        }
+
+        saveItems();
+    }
+
+    public void destroyItem(string itemName)
+    {
+
+        for (int i = 0; i < Items.Count; i++)
+        {
+
+            if (Items[i].name == itemName)
+            {
+                Items.RemoveAt(i);
+            }
+
+        }
+
+        GameObject [] water = GameObject.FindGameObjectsWithTag("ITEM IN DRAWER");
+
+        for (int i = 0; i < water.Length; i++)
+        {
+            if (itemName == water[i].name)
+            {
+                Destroy(water[i]);
+                return;
+            }
+        }
+        saveItems();
+        Debug.Log("ITEM NOT FOUND");
+
+    }
+}

@@ -1,0 +1,374 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(RectTransform))]
+public class OldLadyInteractable : MonoBehaviour
+{
+    public string[] monologue;
+    public Dialogue d;
+
+    public Vector3 targetPosition;
+    private OldLadyManager dMan;
+    public int direction;
+    public float pitch;
+
+    public bool isPlayer;
+
+    [HideInInspector]
+    public GameObject target1, target2;
+
+    public bool animated;
+    [HideInInspector]
+    public bool dialogueChoices;
+
+    [HideInInspector]
+    public Animator anim;
+
+    [HideInInspector]
+    public int DialogueID;
+
+    [HideInInspector]
+    public bool done;
+
+    private OldLadyMain player;
+
+    [SerializeField]
+    public GameObject buttonGameObject;
+    public GameObject popupText;
+    public GameObject thisItemPrefab;
+
+    public GameObject scrollObject, scrollPanel;
+    private Inventory inventory;
+    private GameObject p;
+    public Color textColor = new Color(0, 0, 0, 255);
+    private List<int> blacklist = new List<int>();
+
+    void Start()
+    {
+        if (scrollPanel != null)
+        {
+            scrollPanel.GetComponent<Image>().enabled = false;
+        }
+        if (animated)
+        {
+            anim = GetComponent<Animator>();
+        }
+        player = FindObjectOfType<OldLadyMain>();
+        dMan = FindObjectOfType<OldLadyManager>();
+        inventory = FindObjectOfType<Inventory>();
+    }
+
+
+    private void OnMouseEnter()
+    {
+        if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0)
+        {
+            Vector3 position = Input.mousePosition;
+            position.z = 10.0f;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(position)), Quaternion.identity);
+            p.transform.SetParent(FindObjectOfType<Canvas>().transform);
+            p.GetComponent<Text>().text = "" + gameObject.name;
+        }
+    }
+    private void OnMouseOver()
+    {
+        if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0)
+        {
+            if(p != null)
+            {
+                Vector3 position = Input.mousePosition;
+                position.z = 10.0f;
+                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main,
+                    new Vector3(Camera.main.ScreenToWorldPoint(position).x, Camera.main.ScreenToWorldPoint(position).y + 0.1f, Camera.main.ScreenToWorldPoint(position).z));
+            }
+            
+        }
+    }
+    private void OnMouseExit()
+    {
+        if (popupText != null)
+        {
+            Destroy(p);
+        }
+    }
+
+    public void destroyPopup()
+    {
+        if (p != null)
+        {
+            Destroy(p);
+        }
+    }
+
+    public void StartDialogue(int DialogID)
+    {
+        if (d != null)
+        {
+            DialogueID = DialogID;
+            Interact(d.GetNode(DialogueID + "").contents);
+            dMan.NPCPitch = pitch;
+        }
+    }
+
+    public void continueDialogue()
+    {
+        if (d != null)
+        {
+            if (d.GetNode(DialogueID + "").inventoryOptions.Count > 0)
+            {
+                for (int j = 0; j < d.GetNode(DialogueID + "").inventoryOptions.Count; j++)
+                {
+                    for (int i = 0; i < inventory.Items.Count; i++)
+                    {
+                        if (inventory.Items[i].name == d.GetNode(DialogueID + "").inventoryOptions[j].itemName)
+                        {
+                            createButton(d.GetNode(DialogueID + "").inventoryOptions[j].link,
+                         d.GetNode(DialogueID + "").inventoryOptions[j].inGameName, d.GetNode(DialogueID + "").options.Length + j, j, 0.9f);
+                        }
+
+                    }
+
+                }
+            }
+
+            if (d.GetNode(DialogueID + "").options.Length > 1)
+            {
+
+                for (int i = 0; i < d.GetNode(DialogueID + "").options.Length; i++)
+                {
+                    if (checkBlacklist(i))
+                    {
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
+                            {
+                                createButton(d.GetNode(DialogueID + "").options[i].link, d.GetNode(DialogueID + "").options[i].text[0], i, j, 0.9f);
+                                break;
+                            }
+                        }
+                           
+                    }
+                    else
+                    {
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
+                            {
+                                createButton(d.GetNode(DialogueID + "").options[i].link, d.GetNode(DialogueID + "").options[i].text[0], i, j, 0.7f);
+                                break;
+                            }
+                        }
+                        
+                    }
+
+
+                }
+            }
+            else if (d.GetNode(DialogueID + "").options.Length == 1)
+            {
+                if (d.GetNode(DialogueID + "").options[0].text[0] == "Link")
+                {
+                    if (d.GetNode(d.GetNode(DialogueID + "").options[0].link).contents.Length > 0)
+                    {
+                        Interact(d.GetNode(d.GetNode(DialogueID + "").options[0].link).contents);
+                        DialogueID = int.Parse(d.GetNode(DialogueID + "").options[0].link);
+                    }
+                    else
+                    {
+                        DialogueID = int.Parse(d.GetNode(DialogueID + "").options[0].link);
+                        skipDialogue();
+                        return;
+                    }
+                }
+                else
+                {
+                    for (int i = 0; i < d.GetNode(DialogueID + "").options.Length; i++)
+                    {
+                        createButton(d.GetNode(DialogueID + "").options[i].link, d.GetNode(DialogueID + "").options[i].text[0], i, i, 0.9f);
+                    }
+                }
+
+            }
+
+
+            if (d.GetNode(DialogueID + "").options.Length == 0)
+            {
+                done = true;
+            }
+            if (GameObject.FindGameObjectsWithTag("Button").Length == 0)
+            {
+                if (d.GetNode(DialogueID + "").nodeActions.Length > 0)
+                {
+                    if (d.GetNode(DialogueID + "").nodeActions[0].action == "rac")
+                    {
+                        Interact(d.GetNode(d.GetNode(DialogueID + "").nodeActions[0].link).contents);
+                        DialogueID = int.Parse(d.GetNode(DialogueID + "").nodeActions[0].link);
+                    }
+                }
+            }
+
+        }
+    }
+
+    private void skipDialogue()
+    {
+        continueDialogue();
+    }
+
+    private bool checkBlacklist(int i)
+    {
+        if (blacklist.Count == 0)
+        {
+            return true;
+        }
+        for (int j = 0; j < blacklist.Count; j++)
+        {
+            if (j % 2 != 0)
+            {
+                if (blacklist[j] == DialogueID && blacklist[j - 1] == i)
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                if (blacklist[j] == i && blacklist[j + 1] == DialogueID)
+                {
+                    return false;
+                }
+            }
+        }
+        return true;
+    }
+
+    private void createButton(string id, string t, int i, int buttonID, float a)
+    {
+        if (buttonGameObject != null)
+        {
+            scrollPanel.GetComponent<Image>().enabled = true;
+            scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
+            GameObject g = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            g.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            g.SetActive(true);
+            g.GetComponentInChildren<Text>().text = "" + t;
+            g.GetComponent<Button>().onClick.RemoveAllListeners();
+            UnityEngine.Events.UnityAction action = () => { onButtonClicked(id, i); };
+            g.GetComponent<Button>().onClick.AddListener(action);
+
+
+            int numOfButtons = 0;
+            for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+            {
+                if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
+                {
+                    numOfButtons++;
+                }
+            }
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons *
+                (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
+
+            
+
+        }
+    }
+
+
+    private void onButtonClicked(string id, int i)
+    {
+        if (d.GetNode(DialogueID + "").options.Length > 0)
+        {
+            if (d.GetNode(DialogueID + "").options[i].action == "remove")
+            {
+                blacklist.Add(i);
+                blacklist.Add(DialogueID);
+
+            }
+        }
+
+
+        Interact(d.GetNode(id).contents);
+        DialogueID = int.Parse(id);
+        removeButtons();
+        scrollPanel.GetComponent<Image>().enabled = false;
+    }
+
+    public void removeButtons()
+    {
+        if (scrollObject != null)
+        {
+            List<GameObject> l = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < l.Count; i++)
+            {
+                l[i].SetActive(false);
+            }
+        }
+    }
+
+
+    public virtual void Interact(string[] dialogue)
+    {
+        dMan.SetDialogues(dialogue, target1, target2, this);
+        removeButtons();
+    }
+
+    public void addItem()
+    {
+        if (gameObject.tag == "ITEM")
+        {
+            FindObjectOfType<Inventory>().Items.Add(thisItemPrefab);
+            FindObjectOfType<DrawerScript>().AddItem(thisItemPrefab, true);
+            if (p != null)
+            {
+                Destroy(p);
+            }
+            Destroy(gameObject);
+        }
+    }
+
+    public void cancelDia()
+    {
+        dMan.cancelDialogue();
+    }
+
+    void Update()
+    {
+        if (animated && player.interactable == this)
+        {
+            anim.SetBool("Talking", dMan.NPCTalking);
+            if (dMan.Emotion == "Normal")
+            {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
+            }
+            else if (dMan.Emotion == "Angry")
+            {
+                anim.SetBool("Angry", true);
+            }
+            else if (dMan.Emotion == "Sad")
+            {
+                anim.SetBool("Sad", true);
+            }
+            else if (dMan.Emotion == "Thinking")
+            {
+                anim.SetBool("Thinking", true);
+            }
+        }
+        else if (animated)
+        {
+            anim.SetBool("Talking", false);
+        }
+
+        if (animated && player.interactable != this)
+        {
+            anim.SetBool("Angry", false);
+        }
+        if (animated && player.interactable != this)
+        {
+            anim.SetBool("Open", false);
+        }
+    }
+
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+[System.Serializable]
+public struct Outcome
+{
+    public GameObject newItem;
+    public string action;
+}
