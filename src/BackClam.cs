@@ -8,7 +8,6 @@
  * carry the spawn point, the taken lighter and the placed drink across scene loads.
  */
 using UnityEngine;
-using UnityEngine.Animations;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -339,7 +338,7 @@ public class BackClam : MonoBehaviour
                     }
                     else
                     {
-                        interactable.StartDialogue();
+                        interactable.StartDialogue(0);
                         interacted = true;
                     }
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 [RequireComponent(typeof(RectTransform))]
@@ -278,7 +277,7 @@ public class BarInteractable : MonoBehaviour
     void onButtonClicked(string id, int i)
     {
 
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

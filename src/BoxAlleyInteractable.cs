@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(RectTransform))]
 public class BoxAlleyInteractable : MonoBehaviour
@@ -302,7 +301,7 @@ public class BoxAlleyInteractable : MonoBehaviour
 	{
 		
         //Remember "remove" actions
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

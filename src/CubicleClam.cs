@@ -169,7 +169,7 @@ public class CubicleClam : MonoBehaviour
                 cancelInteraction();
                 if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)//detect Interactable
                 {
-                    interactable = new CubicleInteractable();
+                    interactable = this.GetComponent<CubicleInteractable>();
                     interacted = false;
                     interactable.target1 = this.gameObject;
                     interactable.target2 = this.gameObject;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -246,7 +245,7 @@ public class CubicleInteractable : MonoBehaviour
     }
     void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

@@ -213,7 +213,7 @@ public class DefaultClam : MonoBehaviour
                 if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                 {
 
-                    interactable = new DefaultInteractable();
+                    interactable = this.GetComponent<DefaultInteractable>();
                     interacted = false;
                     interactable.target1 = this.gameObject;
                     interactable.target2 = this.gameObject;

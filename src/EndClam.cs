@@ -417,7 +417,7 @@ public class EndClam : MonoBehaviour
 
                     if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                     {
-                        interactable = new EndInteractable();
+                        interactable = this.GetComponent<EndInteractable>();
                         interacted = false;
                         interactable.target1 = this.gameObject;
                         interactable.target2 = this.gameObject;
@@ -524,7 +524,7 @@ public class EndClam : MonoBehaviour
                                 }
                                 if (dMan.dText.text == " And I mean, that one there looks pretty menacing.")
                                 {
-                                    anims[0].Play("bulldozerWave");
+                                    anims[0].Play("BulldozerWave");
                                 }
                                 if (dMan.dText.text == " What are you talking about??")
                                 {
@@ -774,7 +774,7 @@ public class EndClam : MonoBehaviour
 
                     if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                     {
-                        interactable = new EndInteractable();
+                        interactable = this.GetComponent<EndInteractable>();
                         interacted = false;
                         interactable.target1 = this.gameObject;
                         interactable.target2 = this.gameObject;

@@ -270,7 +270,7 @@ public class EndInteractable : MonoBehaviour {
     }
 
     void onButtonClicked(string id, int i) {
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0) {
+        if (d.GetNode(DialogueID.ToString()).options.Length > i) {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove") {
                 blacklist.Add(i);
                 blacklist.Add(DialogueID);

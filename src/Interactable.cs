@@ -273,7 +273,7 @@ public class Interactable : MonoBehaviour
 
     void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 [RequireComponent(typeof(RectTransform))]
@@ -367,7 +366,7 @@ ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
 
     void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {
                 blacklist.Add(i);

@@ -241,7 +241,7 @@ public class KnotManager : MonoBehaviour
             // "+Hi [1there]" shows "Hi there" with player true.
             if(dialogue[0][i] != '*' && dialogue[0][i] != '+' && dialogue[0][i] != '=' && dialogue[0][i] != '[' && dialogue[0][i] != ']')
             {
-                if(dialogue[0][i-1] == '[' && (dialogue[0][i] == '1'|| dialogue[0][i] == '2' || dialogue[0][i] == '3' || dialogue[0][i] == '4'||
+                if(i > 0 && dialogue[0][i-1] == '[' && (dialogue[0][i] == '1'|| dialogue[0][i] == '2' || dialogue[0][i] == '3' || dialogue[0][i] == '4'||
                     dialogue[0][i] == '5' || dialogue[0][i] == '6' || dialogue[0][i] == '7'))
                 {
                     continue;
@@ -301,7 +301,7 @@ public class KnotManager : MonoBehaviour
         {
             if (dialogue[i] != '*' && dialogue[i] != '+' && dialogue[i] != '=' && dialogue[i] != '[' && dialogue[i] != ']')
             {
-                if (dialogue[i - 1] == '[' && (dialogue[i] == '1' || dialogue[i] == '2' || dialogue[i] == '3' || dialogue[i] == '4' ||
+                if (i > 0 && dialogue[i - 1] == '[' && (dialogue[i] == '1' || dialogue[i] == '2' || dialogue[i] == '3' || dialogue[i] == '4' ||
                     dialogue[i] == '5' || dialogue[i] == '6' || dialogue[i] == '7'))
                 {
                     continue;

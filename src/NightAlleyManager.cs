@@ -257,7 +257,7 @@ public class NightAlleyManager : MonoBehaviour
             if(dialogue[0][i] != '*' && dialogue[0][i] != '+' && dialogue[0][i] != '=' && dialogue[0][i] != '[' && dialogue[0][i] != ']')
             {
                 //if emotion is present
-                if(dialogue[0][i-1] == '[' && (dialogue[0][i] == '1' || dialogue[0][i] == '2' || dialogue[0][i] == '3' || dialogue[0][i] == '4' || dialogue[0][i] == '5' || dialogue[0][i] == '6' || dialogue[0][i] == '7'))
+                if(i > 0 && dialogue[0][i-1] == '[' && (dialogue[0][i] == '1' || dialogue[0][i] == '2' || dialogue[0][i] == '3' || dialogue[0][i] == '4' || dialogue[0][i] == '5' || dialogue[0][i] == '6' || dialogue[0][i] == '7'))
                 {
                     //do nothing
                 }
@@ -293,8 +293,8 @@ public class NightAlleyManager : MonoBehaviour
             //npc talking
             positionText(target1); //npc talking
             talking = false;
-            // The other character's base pitch comes from the clubInteractable on target1.
-            NPCPitch = target1.GetComponent<clubInteractable>().pitch;
+            // The other character's base pitch comes from the NightAlleyInteractable on target1.
+            NPCPitch = target1.GetComponent<NightAlleyInteractable>().pitch;
             // The player's text is always white, while the other speaker's colour comes from the
             // interactable.
             dText.color = interactable.textColor;
@@ -328,7 +328,7 @@ public class NightAlleyManager : MonoBehaviour
             if(dialogue[i] != '*' && dialogue[i] != '+' && dialogue[i] != '=' && dialogue[i] != '[' && dialogue[i] != ']')
             {
                 //if emotion is present
-                if(dialogue[i-1] == '[' && (dialogue[i] == '1' || dialogue[i] == '2' || dialogue[i] == '3' || dialogue[i] == '4' || dialogue[i] == '5' || dialogue[i] == '6' || dialogue[i] == '7'))
+                if(i > 0 && dialogue[i-1] == '[' && (dialogue[i] == '1' || dialogue[i] == '2' || dialogue[i] == '3' || dialogue[i] == '4' || dialogue[i] == '5' || dialogue[i] == '6' || dialogue[i] == '7'))
                 {
                     //do nothing
                 }

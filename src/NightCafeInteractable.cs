@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(RectTransform))]
 
@@ -245,7 +244,7 @@ public class NightCafeInteractable : MonoBehaviour{
     }
     void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if (d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

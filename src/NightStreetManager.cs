@@ -64,7 +64,7 @@ public class NightStreetManager : MonoBehaviour
     /// Looked up again every frame in Update, and it receives the emotion changes from tags in
     /// player lines.
     /// </summary>
-    OutsideBuildingClam1 clamMan;
+    NightStreet clamMan;
 
 
     private void Awake()
@@ -77,7 +77,7 @@ public class NightStreetManager : MonoBehaviour
     {
 
 
-       clamMan = FindObjectOfType<OutsideBuildingClam1>();
+       clamMan = FindObjectOfType<NightStreet>();
 
         if (dialogueActive)
         {
@@ -161,7 +161,7 @@ public class NightStreetManager : MonoBehaviour
                 }
 
                 // Tags are read at the '[' together with the digit after it. In player lines they
-                // set the OutsideBuildingClam1 object's Emotion, and in other lines this object's
+                // set the NightStreet object's Emotion, and in other lines this object's
                 // Emotion: '[1' is angry, '[2' is sad, '[3' is shocked or thinking, and ']' goes
                 // back to Normal.
                 if (player == true) { 

@@ -276,7 +276,7 @@ public class OldLadyInteractable : MonoBehaviour
 
     private void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID + "").options.Length > 0)
+        if (d.GetNode(DialogueID + "").options.Length > i)
         {
             if (d.GetNode(DialogueID + "").options[i].action == "remove")
             {

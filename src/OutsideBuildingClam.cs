@@ -278,6 +278,7 @@ public class OutsideBuildingClam : MonoBehaviour
                             hit.collider.GetComponent<Interactable>().target1 = gameObject;
                             hit.collider.GetComponent<Interactable>().target2 = gameObject;
                             hit.collider.GetComponent<Interactable>().dialogueChoices = false;
+                            dMan.SetDialogues(hit.collider.GetComponent<Interactable>().monologue, gameObject, gameObject, GetComponent<OutsideBuildingInteractable>());
                             interacted = true;
 
                             drawer.CloseOrOpen();

@@ -110,7 +110,7 @@ public class OutsideBuildingInteractable : MonoBehaviour {
     //Continue a dialogue.
     public void continueDialogue() {
         if (d != null) {
-            Node currentNode = d.GetNode(DialogueID.ToString());
+            DialogueNode currentNode = d.GetNode(DialogueID.ToString());
             if(currentNode.inventoryOptions.Count > 0) {
                 for(int j = 0; j < currentNode.inventoryOptions.Count; j++) {
                     for(int i = 0; i < inventory.Items.Count; i++) {
@@ -218,7 +218,7 @@ public class OutsideBuildingInteractable : MonoBehaviour {
     }
 
     void onButtonClicked(string id, int i) { //i determines placement of the node this button is pointing to.
-        if (d.GetNode(DialogueID.ToString()).options.Length > 0) {
+        if (d.GetNode(DialogueID.ToString()).options.Length > i) {
             string action = d.GetNode(DialogueID.ToString()).options[i].action;
 
             if (action == "remove") {

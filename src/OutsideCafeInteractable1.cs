@@ -275,7 +275,7 @@ public class OutsideCafeInteractable1 : MonoBehaviour
 
 	private void onButtonClicked(string id, int i)
 	{
-		if (d.GetNode (DialogueID.ToString ()).options.Length > 0) 
+		if (d.GetNode (DialogueID.ToString ()).options.Length > i) 
 		{
 			if (d.GetNode (DialogueID.ToString ()).options [i].action == "remove") 
 			{

@@ -53,6 +53,7 @@ public class PeteClam : MonoBehaviour
         anim = GetComponent<Animator>();
 
         dMan = FindObjectOfType<PeteManager>();
+        drawer = FindObjectOfType<DrawerScript>();
 
         anim1 = GetComponent<Animator>();
         anim2 = parts[2].GetComponent<Animator>();
@@ -324,7 +325,7 @@ public class PeteClam : MonoBehaviour
 
                 if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                 {
-                    interactable = new PeteInteractable();
+                    interactable = this.GetComponent<PeteInteractable>();
                     interacted = false;
                     interactable.target1 = this.gameObject;
                     interactable.target2 = this.gameObject;

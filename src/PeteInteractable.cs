@@ -301,7 +301,7 @@ public class PeteInteractable : MonoBehaviour {
     void onButtonClicked(string id, int i)
     {
 
-		if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+		if (d.GetNode(DialogueID.ToString()).options.Length > i)
 		{
 			if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
 			{

@@ -278,7 +278,7 @@ using UnityEngine.UI;
 
         private void onButtonClicked(string id, int i)
         {
-            if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+            if (d.GetNode(DialogueID.ToString()).options.Length > i)
             {
                 if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
                 {

@@ -287,7 +287,7 @@ public class RBackRoomClam : MonoBehaviour {
 
                 if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                 {
-                    interactable = new RBackInteractable();
+                    interactable = this.GetComponent<RBackInteractable>();
                     interacted = false;
                     interactable.target1 = this.gameObject;
                     interactable.target2 = this.gameObject;

@@ -141,7 +141,7 @@ public class RestaurantClam : MonoBehaviour
                 cancelInteraction();
                 if (hit.collider.gameObject.tag == "ITEM IN DRAWER" && interactable == null)
                 {
-                    interactable = new RestaurantInteractable();
+                    interactable = GetComponent<RestaurantInteractable>();
                     interacted = false;
                     interactable.target1 = gameObject;
                     interactable.target2 = gameObject;

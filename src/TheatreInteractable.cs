@@ -294,7 +294,7 @@ public class TheatreInteractable : MonoBehaviour
     //when you click buttons
     private void onButtonClicked(string id, int i)
     {
-        if(d.GetNode(DialogueID.ToString()).options.Length > 0)
+        if(d.GetNode(DialogueID.ToString()).options.Length > i)
         {
             if(d.GetNode(DialogueID.ToString()).options[i].action == "remove")
             {

@@ -10,7 +10,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 
 // This is added to anything the player can interact with
 [RequireComponent(typeof(RectTransform))]
@@ -370,7 +369,7 @@ public class TrapRoomInteractable : MonoBehaviour
     void onButtonClicked(string id, int i)
 	{
         // Performs action for when clicking a button
-		if (d.GetNode(DialogueID.ToString()).options.Length > 0)
+		if (d.GetNode(DialogueID.ToString()).options.Length > i)
 		{
 			if (d.GetNode(DialogueID.ToString()).options[i].action == "remove")
 			{

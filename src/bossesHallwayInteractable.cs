@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using UnityEngine.EventSystems;
 using UnityEngine.Events;
 
 [RequireComponent(typeof(RectTransform))]
@@ -294,7 +293,7 @@ public class bossesHallwayInteractable : MonoBehaviour
 
     void onButtonClicked(string id, int i)
     {
-        if (d.GetNode(DialogueID + "").options.Length > 0)
+        if (d.GetNode(DialogueID + "").options.Length > i)
         {
             if (d.GetNode(DialogueID + "").options[i].action == "remove")
             {

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UnityEngine.Analytics;
-using UnityEngine.PostProcessing;
 
 public class clubClam : MonoBehaviour
 {

@@ -9,7 +9,6 @@
  * and interactable.
  */
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 public class clubManager : MonoBehaviour {

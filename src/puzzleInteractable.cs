@@ -280,7 +280,7 @@ public class puzzleInteractable : MonoBehaviour
     void onButtonClicked(string id, int i)
     {
 
-        if (d.GetNode("" + DialogueID).options.Length > 0)
+        if (d.GetNode("" + DialogueID).options.Length > i)
         {
             if (d.GetNode("" + DialogueID).options[i].action == "remove")
             {

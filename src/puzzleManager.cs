@@ -233,7 +233,7 @@ public class puzzleManager : MonoBehaviour
         {
             if (dialogue[0][index] != '*' && dialogue[0][index] != '+' && dialogue[0][index] != '=' && dialogue[0][index] != '[' && dialogue[0][index] != ']')
             {
-                if (dialogue[0][index-1] == '[' && (dialogue[0][index] == '1' || dialogue[0][index] == '2' || dialogue[0][index] == '3' || dialogue[0][index] == '4' || dialogue[0][index] == '5' || dialogue[0][index] == '6' || dialogue[0][index] == '7'))
+                if (index > 0 && dialogue[0][index-1] == '[' && (dialogue[0][index] == '1' || dialogue[0][index] == '2' || dialogue[0][index] == '3' || dialogue[0][index] == '4' || dialogue[0][index] == '5' || dialogue[0][index] == '6' || dialogue[0][index] == '7'))
                 {
                     
                 }
@@ -292,7 +292,7 @@ public class puzzleManager : MonoBehaviour
         {
             if (dialogue[index] != '*' && dialogue[index] != '+' && dialogue[index] != '=' && dialogue[index] != '[' && dialogue[index] != ']')
             {
-                if (dialogue[index - 1] == '[' && (dialogue[index] == '1' || dialogue[index] == '2' || dialogue[index] == '3' || dialogue[index] == '4' || dialogue[index] == '5' || dialogue[index] == '6' || dialogue[index] == '7'))
+                if (index > 0 && dialogue[index - 1] == '[' && (dialogue[index] == '1' || dialogue[index] == '2' || dialogue[index] == '3' || dialogue[index] == '4' || dialogue[index] == '5' || dialogue[index] == '6' || dialogue[index] == '7'))
                 {
                     continue;
                 }
