@@ -335,7 +335,7 @@ namespace UnityEngine
             building = true;
             try
             {
-                scenes[index].Value();
+                scenes[index].Value?.Invoke();
             }
             finally
             {
