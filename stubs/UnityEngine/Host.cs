@@ -196,11 +196,31 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = go;
+            EmptySerializedFields(c);
             go.components.Add(c);
             components.Add(c);
             if (c is MonoBehaviour mb)
                 pendingAwake.Add(mb);
             return c;
+        }
+
+        // As Unity's serializer does, a game script's serialized string, array or list is never null: it starts empty.
+        static void EmptySerializedFields(Component c)
+        {
+            for (Type t = c.GetType(); t.Assembly != typeof(Host).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.GetValue(c) != null || f.IsDefined(typeof(NonSerializedAttribute)) || !(f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                        continue;
+                    if (f.FieldType == typeof(string))
+                        f.SetValue(c, "");
+                    else if (f.FieldType.IsArray)
+                        f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
+                }
+            }
         }
 
         internal static void RunPendingAwakes(GameObject root = null)
