@@ -198,9 +198,20 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         float vol = 1;
+        AudioClip current;
         internal int oneShots;
 
-        public AudioClip clip { get; set; }
+        // A new clip plays from its start.
+        public AudioClip clip
+        {
+            get => current;
+            set
+            {
+                if (value != current)
+                    time = 0;
+                current = value;
+            }
+        }
         public float volume { get => vol; set => vol = Mathf.Clamp(value, 0, 1); }
         public float pitch { get; set; } = 1;
         public bool loop { get; set; }
