@@ -234,6 +234,7 @@ public class clamStreet : MonoBehaviour
 				if (dMan.dText.text == "Could use a bite to eat.")
 				{
 					fadeOut = true;
+					fade = 1;
 				}
 
                 if (dMan.skipSentence() == false)
