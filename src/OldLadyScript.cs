@@ -103,7 +103,7 @@ public class OldLadyScript : MonoBehaviour {
 				dMan.NPCPitch = interactable.pitch;
 				interactable.Interact (interactable.monologue);
 				interacted = true;
-
+				return;
 			} if (dMan.dText.text == "Welcome to my humble little boudoir.") {
 				Arm1.GetComponent<Animator> ().Play ("ArmFlailing");
 			} if (dMan.dText.text == "But don’t take it from me.") {
@@ -121,6 +121,7 @@ public class OldLadyScript : MonoBehaviour {
 				dMan.NPCPitch = interactable.pitch;
 				interactable.Interact (thirdDialogue.GetComponent<OldLadyInteractable> ().monologue);
 				interacted = true;
+				return;
 			} if (!dMan.skipSentence ()) {
 			} if (dMan.IsSentenceDone () && GameObject.FindGameObjectsWithTag ("Button").Length == 0) {
 
