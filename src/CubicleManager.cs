@@ -36,7 +36,6 @@ public class CubicleManager : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        PlayerPrefs.SetInt("PizzaBoy", 1);
         source = GetComponent<AudioSource>();
 
     }

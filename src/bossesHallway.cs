@@ -160,7 +160,6 @@ public class bossesHallway : MonoBehaviour
 
                 if (!dMan.skipSentence())
                 {
-                    cancelInteraction();
                 }
 
                 if (dMan.IsSentenceDone() && GameObject.FindGameObjectsWithTag("Button").Length < 1)
