@@ -32,7 +32,7 @@ public class BarClam1 : MonoBehaviour
     public Dialogue d5;
     public Dialogue d6;
 
-    static int cutsceneID = 0;
+    int cutsceneID = 0;
 
     bool gangwalking = false;
 
