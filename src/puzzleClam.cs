@@ -229,6 +229,9 @@ public class puzzleClam : MonoBehaviour
                     if(dMan.IsSentenceDone() && GameObject.FindGameObjectsWithTag("Button").Length==0){
                         cancelInteraction();
                     }
+                    if(!dMan.dialogueActive && GameObject.FindGameObjectsWithTag("Button").Length==0){
+                        cancelInteraction();
+                    }
                 }
             }
         }

@@ -232,10 +232,12 @@ namespace UnityEngine
             get => worldPosition;
             set
             {
-                Vector3 delta = value - worldPosition;
+                // Each child keeps its offset from the parent, as Unity's local position does: a child right
+                // above its parent keeps exactly the parent's x.
+                Vector3 old = worldPosition;
                 worldPosition = value;
                 foreach (Transform child in children)
-                    child.position = child.position + delta;
+                    child.position = value + (child.position - old);
             }
         }
 
