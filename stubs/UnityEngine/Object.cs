@@ -1,9 +1,7 @@
 // Stand-in for the Unity engine (not Unity itself): objects, GameObjects, components and transforms.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -51,16 +49,10 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object => Host.Find(typeof(T)).Cast<T>().ToArray();
 
+        // The game clones GameObjects (prefabs) only.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if ((object)source == null)
-            {
-                var copy = (T)Activator.CreateInstance(original.GetType(), true);
-                Host.CopyFields(original, copy, new Dictionary<Object, Object>());
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var source = (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
             GameObject clone = Host.CloneTree(source, map);
             clone.name = source.name + "(Clone)";
@@ -68,7 +60,7 @@ namespace UnityEngine
             clone.transform.rotation = rotation;
             // The clone's Awake runs at once.
             Host.RunPendingAwakes(clone);
-            return (T)map[original];
+            return (T)(Object)clone;
         }
     }
 
