@@ -311,6 +311,17 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => Scene == "beforeCredits", 4));
     }
 
+    // A drawer item right-clicked in the seat is said by the clam's own interactable.
+    [Fact]
+    public void LastCubicleDrawerItemSaysItsMonologue()
+    {
+        LastCubicle();
+        s.drawer.AddItem(World.Item("Photo", "[+ An old photo."), true);
+        Host.Step();
+        s.RightClick(GameObject.FindGameObjectWithTag("ITEM IN DRAWER"));
+        Assert.Equal(" An old photo.", s.Line);
+    }
+
     // The Office's PizzaBoy (a float) picks node 1; each of its endings has its own alert.
     [Theory]
     [InlineData("It's coming.", "Pizza Boy will now spend 100 hours a week waiting for his slice.")]
