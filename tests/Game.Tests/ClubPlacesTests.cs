@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -8,8 +7,6 @@ using Xunit;
 public class ClubPlacesTests : GameTest
 {
     static Dialogue Talk(params string[] lines) => World.Tree(World.Node("0", lines));
-
-    static string Scene => SceneManager.GetActiveScene().name;
 
     static AudioSource Music => Object.FindObjectOfType<MusicManager>().GetComponent<AudioSource>();
 
@@ -108,7 +105,7 @@ public class ClubPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => s.Line == "…Chowderboy?", 30));
         s.Skip();
         Host.Step();
-        Assert.Equal("Act 2 Opening Screen", Scene);
+        Assert.Equal("Act 2 Opening Screen", World.ActiveScene);
         Assert.Equal("Act 2 Opening Screen", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -220,7 +217,7 @@ public class ClubPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpriteRenderer>().Any(r => cars.Any(c => r.name == c.name + "(Clone)") && r.transform.position.x == 17), 15));
 
         s.RightClick(goInside.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "ClubEntrance", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "ClubEntrance", 10));
     }
 
     [Fact]
@@ -307,7 +304,7 @@ public class ClubPlacesTests : GameTest
         Assert.Null(s.Line);
 
         s.RightClick(bar.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "InsideClub", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "InsideClub", 5));
         Assert.Equal(-9.26f, PlayerPrefs.GetFloat("clamX"));
         Assert.Equal("InsideClub", PlayerPrefs.GetString("SavedScene"));
         Assert.Equal("ClubEntrance", PlayerPrefs.GetString("PrevScene"));

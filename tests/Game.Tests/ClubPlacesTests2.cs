@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -9,8 +8,6 @@ using Xunit;
 public class ClubPlacesTests2 : GameTest
 {
     static Dialogue Talk(params string[] lines) => World.Tree(World.Node("0", lines));
-
-    static string Scene => SceneManager.GetActiveScene().name;
 
     static AudioSource Music => Object.FindObjectOfType<MusicManager>().GetComponent<AudioSource>();
 
@@ -111,7 +108,7 @@ public class ClubPlacesTests2 : GameTest
 
         var theatre = s.Thing("Go to Theatre", 9, "EXAMINE", monologue: new[] { "+To the theatre." });
         s.RightClick(theatre.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "Theatre", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Theatre", 10));
         Assert.Equal(-7.56f, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -129,7 +126,7 @@ public class ClubPlacesTests2 : GameTest
 
         var entrance = s.Thing("Go to Entrance", -12, "EXAMINE", monologue: new[] { "+Back to the entrance." });
         s.RightClick(entrance.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "ClubEntrance", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "ClubEntrance", 10));
         Assert.Equal(-7.56f, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -251,7 +248,7 @@ public class ClubPlacesTests2 : GameTest
         Assert.True(Host.RunUntil(() => gang.anim.GetBool("Walking"), 1));
         Says(s, "Is this a coincidence? It can't be...");
         Assert.True(gang.transform.position.x > 12.5f);
-        Assert.True(Host.RunUntil(() => Scene == "InsideClub 2", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "InsideClub 2", 10));
     }
 
     [Fact]
@@ -267,14 +264,14 @@ public class ClubPlacesTests2 : GameTest
         Assert.Equal(-8, s.player.transform.position.x);
         Says(s, "How did that guy at the waterfront know...");
         Assert.True(gang.transform.position.x > 12.5f);
-        Assert.True(Host.RunUntil(() => Scene == "InsideClub 3", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "InsideClub 3", 10));
 
         s = GangScene("InsideClub 3");
         Says(s, "...they must have gone inside.");
         Assert.Equal(-2, s.player.transform.position.x);
         Says(s, "...But how?", 3);
         Host.Step();
-        Assert.Equal("Backroom", Scene);
+        Assert.Equal("Backroom", World.ActiveScene);
         Assert.Equal(-2, PlayerPrefs.GetFloat("clamX"));
         Assert.Equal("Backroom", PlayerPrefs.GetString("SavedScene"));
         Assert.Equal("InsideClub 3", PlayerPrefs.GetString("PrevScene"));

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -13,11 +12,7 @@ public class CoreTests : GameTest
     Image black;
     jellyCounter jelly;
 
-    static string Scene() => SceneManager.GetActiveScene().name;
-
     static string[] Drawer() => GameObject.FindGameObjectsWithTag("ITEM IN DRAWER").Select(g => g.name).ToArray();
-
-    static GameObject InDrawer(string name) => GameObject.FindGameObjectsWithTag("ITEM IN DRAWER").First(g => g.name == name);
 
     void MainMenu()
     {
@@ -43,18 +38,6 @@ public class CoreTests : GameTest
         return inv;
     }
 
-    // Drags with the left button from one world point to another and lets go there.
-    static void Drag(GameObject item, Vector3 to)
-    {
-        Host.MouseAt(item.transform.position);
-        Host.Press(0);
-        Host.Step();
-        Host.MouseAt(to);
-        Host.Step();
-        Host.Release(0);
-        Host.Step(2);
-    }
-
     static Stage Room() => Stage.Build("Template Room", typeof(DefaultClam), typeof(DefaultManager), typeof(DefaultInteractable));
 
     // J1
@@ -71,14 +54,14 @@ public class CoreTests : GameTest
         menu.changeScreens();
         Assert.False(popup.activeSelf);
         Host.Run(0.5f);
-        Assert.Equal("Main Menu", Scene());
+        Assert.Equal("Main Menu", World.ActiveScene);
         Assert.Equal(1f, Host.FadedAlpha(black));
         Assert.InRange(Object.FindObjectOfType<MusicManager>().aud.volume, 0.5f, 0.6f);
         Assert.Equal("false", PlayerPrefs.GetString("Criminal"));
         Assert.Equal(0, PlayerPrefs.GetInt("TalkedToCop"));
         Assert.Equal(0f, PlayerPrefs.GetFloat("clamX"));
         Host.Run(0.6f);
-        Assert.Equal("Outside Building", Scene());
+        Assert.Equal("Outside Building", World.ActiveScene);
     }
 
     // J1
@@ -95,7 +78,7 @@ public class CoreTests : GameTest
         menu.NO();
         Assert.False(popup.activeSelf);
         Host.Run(2);
-        Assert.Equal("Main Menu", Scene());
+        Assert.Equal("Main Menu", World.ActiveScene);
         Assert.Equal("Night Cafe", PlayerPrefs.GetString("SavedScene"));
         menu.changeScreens();
         menu.YES();
@@ -104,7 +87,7 @@ public class CoreTests : GameTest
         Assert.Equal("", PlayerPrefs.GetString("SavedItems"));
         Assert.Empty(inv.Items);
         Host.Run(1.1f);
-        Assert.Equal("Outside Building", Scene());
+        Assert.Equal("Outside Building", World.ActiveScene);
     }
 
     // J2
@@ -119,9 +102,9 @@ public class CoreTests : GameTest
         menu.loadLastScreen();
         Assert.False(jelly.enabled);
         Host.Run(0.5f);
-        Assert.Equal("Main Menu", Scene());
+        Assert.Equal("Main Menu", World.ActiveScene);
         Host.Run(0.6f);
-        Assert.Equal("Night Cafe", Scene());
+        Assert.Equal("Night Cafe", World.ActiveScene);
         Assert.Equal("Main Menu", PlayerPrefs.GetString("PrevScene"));
     }
 
@@ -142,9 +125,9 @@ public class CoreTests : GameTest
         Assert.Equal("Night Cafe", PlayerPrefs.GetString("SavedScene"));
         Assert.Equal("0 2 ", PlayerPrefs.GetString("SavedItems"));
         Assert.Equal(Time.time + 3, icon.timer);
-        Assert.Equal("Night Street", Scene());
+        Assert.Equal("Night Street", World.ActiveScene);
         Host.Step();
-        Assert.Equal("Night Cafe", Scene());
+        Assert.Equal("Night Cafe", World.ActiveScene);
     }
 
     // J3: the cutscenes and menus of the no-save list write only PrevScene.
@@ -161,7 +144,7 @@ public class CoreTests : GameTest
         Host.Step();
         level.LoadScene("Office");
         Host.Step();
-        Assert.Equal("Office", Scene());
+        Assert.Equal("Office", World.ActiveScene);
         Assert.Equal("Night Street", PlayerPrefs.GetString("PrevScene"));
         Assert.Equal("Night Street", PlayerPrefs.GetString("SavedScene"));
         Assert.Equal("1 ", PlayerPrefs.GetString("SavedItems"));
@@ -188,7 +171,7 @@ public class CoreTests : GameTest
         inv.Items.Add(all[1]);
         Object.FindObjectOfType<LevelManager>().LoadScene("Night Cafe");
         Host.Step(2);
-        Assert.Equal("Night Cafe", Scene());
+        Assert.Equal("Night Cafe", World.ActiveScene);
         Assert.Same(inv, Assert.Single(GameObject.FindGameObjectsWithTag("Inventory")).GetComponent<Inventory>());
         Assert.Equal(new[] { all[0], all[2], all[1] }, inv.Items);
         Assert.Equal(new[] { "Rope", "Hook", "Key" }, Drawer());
@@ -236,7 +219,7 @@ public class CoreTests : GameTest
         Stage s = Room();
         s.inv.Items.Add(World.Item("Key", "+My old key.", "+Still works."));
         Host.Step();
-        GameObject key = InDrawer("Key");
+        GameObject key = World.InDrawer("Key");
         s.drawer.CloseOrOpen();
         Assert.True(s.drawer._IdleDown);
         Assert.Equal(1f, key.transform.position.y);
@@ -269,12 +252,12 @@ public class CoreTests : GameTest
         s.inv.Items.AddRange(new[] { rope, hook });
         Host.Step();
         if (reversed)
-            Drag(InDrawer("Hook"), InDrawer("Rope").transform.position);
+            World.Drag(World.InDrawer("Hook"), World.InDrawer("Rope").transform.position);
         else
-            Drag(InDrawer("Rope"), InDrawer("Hook").transform.position);
+            World.Drag(World.InDrawer("Rope"), World.InDrawer("Hook").transform.position);
         Assert.Equal(new[] { grapple }, s.inv.Items);
         Assert.Equal(new[] { "Grappling Hook" }, Drawer());
-        Assert.Equal(new Vector3(-6, 4, 0), InDrawer("Grappling Hook").transform.position);
+        Assert.Equal(new Vector3(-6, 4, 0), World.InDrawer("Grappling Hook").transform.position);
         Assert.Equal("Grappling Hook added to inventory.", s.alert.Text.text);
         Assert.True(s.alert.GetComponent<Animator>().enabled);
         Assert.Equal("2 ", PlayerPrefs.GetString("SavedItems"));
@@ -288,10 +271,10 @@ public class CoreTests : GameTest
         World.Combos(("Rope", "Hook", World.Item("Grappling Hook"), null));
         s.inv.Items.AddRange(new[] { World.Item("Rope"), World.Item("Key") });
         Host.Step();
-        GameObject rope = InDrawer("Rope");
-        Drag(rope, new Vector3(2, 2, 0));
+        GameObject rope = World.InDrawer("Rope");
+        World.Drag(rope, new Vector3(2, 2, 0));
         Assert.Equal(new Vector3(-6, 4, 0), rope.transform.position);
-        Drag(rope, InDrawer("Key").transform.position);
+        World.Drag(rope, World.InDrawer("Key").transform.position);
         Assert.Equal(new Vector3(-6, 4, 0), rope.transform.position);
         Assert.True(rope.GetComponent<BoxCollider2D>().enabled);
         Assert.Equal(new[] { "Rope", "Key" }, Drawer());
@@ -324,14 +307,14 @@ public class CoreTests : GameTest
         World.Set((BackClam)s.clam, ("reqItems", new[] { World.Item("A"), World.Item("B"), World.Item("C"), World.Item("D") }),
             ("tut", tut), ("goBack", exit), ("gangsters", gangsters), ("drink", drink), ("lighterObject", World.Obj("Lighter Can")));
         Host.Step();
-        Drag(InDrawer("Drink"), table.transform.position);
+        World.Drag(World.InDrawer("Drink"), table.transform.position);
         Assert.True(drink.activeSelf);
         Assert.True(tut.GetComponent<Animator>().GetBool("done2"));
         Assert.Equal(1, PlayerPrefs.GetInt("drinkPlaced"));
         Assert.Equal(new[] { lighter }, s.inv.Items);
         Assert.Equal(new[] { "Lighter" }, Drawer());
         Assert.Equal("1 ", PlayerPrefs.GetString("SavedItems"));
-        Drag(InDrawer("Lighter"), drink.transform.position);
+        World.Drag(World.InDrawer("Lighter"), drink.transform.position);
         Assert.True(drink.GetComponent<Animator>().GetBool("Burning"));
         Assert.True(fire.activeSelf);
         Assert.False(tut.activeSelf);
@@ -366,7 +349,7 @@ public class CoreTests : GameTest
             ("book", book), ("backArrow", World.Obj("Back Arrow")), ("allInteractables", rest),
             ("knifeScreen", knifeScreen), ("knifeScreenDial", dial.gameObject));
         Host.Step();
-        Drag(InDrawer(itemName), knot.transform.position);
+        World.Drag(World.InDrawer(itemName), knot.transform.position);
         Assert.True(Host.RunUntil(() => !rest.activeSelf, 5));
         Assert.Equal(2f, s.player.transform.position.x);
         Assert.False(s.drawer.gameObject.activeSelf);

@@ -9,7 +9,6 @@ using Xunit;
 // the scene jump and the achievements.
 public class CoreTests2 : GameTest
 {
-    static string SceneName => SceneManager.GetActiveScene().name;
 
     // The kept object of the loading icon and the corner menu, as its scene holds it: a canvas with the icon, the
     // menu (its button, its volume slider wired to sliderChange, the "are you sure" popup).
@@ -139,11 +138,11 @@ public class CoreTests2 : GameTest
         o.menu.NO();
         Assert.False(o.ask.activeSelf);
         Host.Step();
-        Assert.Equal("Cafe", SceneName);
+        Assert.Equal("Cafe", World.ActiveScene);
         o.menu.goToMenu();
         o.menu.YES();
         Host.Step(2);
-        Assert.Equal("Main Menu", SceneName);
+        Assert.Equal("Main Menu", World.ActiveScene);
         Assert.False(o.button.activeSelf);
         Host.PressKey(KeyCode.Escape);
         Assert.False(o.menu.GetComponent<Animator>().GetBool("active"));
@@ -211,7 +210,7 @@ public class CoreTests2 : GameTest
 
         level.LoadScene("Bar");
         Host.Step(2);
-        Assert.Equal("Bar", SceneName);
+        Assert.Equal("Bar", World.ActiveScene);
         Assert.Same(o.root.GetComponent<loadingIcon>(), Assert.Single(UnityEngine.Object.FindObjectsOfType<loadingIcon>()));
         Assert.True(o.icon.activeSelf);
         Assert.True(label == null);
@@ -353,13 +352,13 @@ public class CoreTests2 : GameTest
         field.text = typed.text = "Nowhere";
         jump.loadInput();
         Host.Step();
-        Assert.Equal("Main Menu", SceneName);
+        Assert.Equal("Main Menu", World.ActiveScene);
         Assert.Equal("", field.text);
         Assert.Equal("That Scene Doesn't exist...", placeholder.text);
         field.text = typed.text = "Bar";
         jump.loadInput();
         Host.Step();
-        Assert.Equal("Bar", SceneName);
+        Assert.Equal("Bar", World.ActiveScene);
     }
 
     // J18: a scene's getMedal reaches Steam; coming back records it once; without Steam nothing is asked.
@@ -382,7 +381,7 @@ public class CoreTests2 : GameTest
             SceneManager.LoadScene(scene);
             Host.Step(2);
         }
-        Assert.Equal("Alone", SceneName);
+        Assert.Equal("Alone", World.ActiveScene);
         Assert.Equal(new[] { "medal_03" }, SteamScript.Unlocked);
     }
 }

@@ -1,14 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 // J19-J26: the cutscenes, their text cards and timers, the barks and the showdown mixer.
 public class CutsceneTests : GameTest
 {
-    static string SceneName => SceneManager.GetActiveScene().name;
 
     // The cutscene scenes hold the kept music and the level manager.
     static AudioSource Music()
@@ -49,7 +47,7 @@ public class CutsceneTests : GameTest
         Assert.True(Host.RunUntil(() => logo.color.a > 0.95f, 1.3f));
         Host.Run(1.9f);
         Assert.InRange(logo.color.a, 0.95f, 1);
-        Assert.True(Host.RunUntil(() => SceneName == "Main Menu", 0.8f));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Main Menu", 0.8f));
         Assert.True(logo.color.a <= 0);
     }
 
@@ -68,7 +66,7 @@ public class CutsceneTests : GameTest
         var shown = new List<string>();
         Assert.True(Host.RunUntil(() =>
         {
-            if (SceneName == "Outside Building")
+            if (World.ActiveScene == "Outside Building")
                 return true;
             string now = string.Join(" ", Enumerable.Range(0, 20).Where(i => screens[i].activeSelf));
             if (shown.Count == 0 || shown[shown.Count - 1] != now)
@@ -99,8 +97,8 @@ public class CutsceneTests : GameTest
         Assert.True(music.isPlaying && music.clip == song);
         Assert.True(Host.RunUntil(() => black.color.a <= 0, 5.1f));
         Assert.True(title.color.a <= 0);
-        Assert.Equal("Outside Building", SceneName);
-        Assert.True(Host.RunUntil(() => SceneName == "Office", 5.1f));
+        Assert.Equal("Outside Building", World.ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Office", 5.1f));
         Assert.InRange(street.transform.localScale.x, 1.065f, 1.075f);
     }
 
@@ -130,8 +128,8 @@ public class CutsceneTests : GameTest
         Host.Step();
         LeftClick();
         Host.Run(3.9f);
-        Assert.Equal("Story Text", SceneName);
-        Assert.True(Host.RunUntil(() => SceneName == "Apartment", 0.3f));
+        Assert.Equal("Story Text", World.ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Apartment", 0.3f));
     }
 
     [Fact]
@@ -153,7 +151,7 @@ public class CutsceneTests : GameTest
         Host.Step();
         LeftClick();
         Assert.True(background.GetCurrentAnimatorStateInfo(0).IsName("BackgroundAnimation2"));
-        Assert.True(Host.RunUntil(() => SceneName == "Act 2", 2.1f));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Act 2", 2.1f));
     }
 
     [Fact]
@@ -170,7 +168,7 @@ public class CutsceneTests : GameTest
         Assert.InRange(music.volume, 0.45f, 0.55f);
         Host.Run(2);
         Assert.Equal(0, black.color.a);
-        Assert.True(Host.RunUntil(() => SceneName == "Night Cafe", 5.1f));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Night Cafe", 5.1f));
         Assert.True(black.color.a >= 1);
         Assert.True(Time.time > 7.9f);
     }
@@ -187,8 +185,8 @@ public class CutsceneTests : GameTest
         Host.Step();
         Assert.False(music.isPlaying);
         Host.Run(1.9f);
-        Assert.Equal("Cutscene1", SceneName);
-        Assert.True(Host.RunUntil(() => SceneName == "Main Street", 0.2f));
+        Assert.Equal("Cutscene1", World.ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Main Street", 0.2f));
     }
 
     // The animation's state lasts as long as the song it keeps pace with.
@@ -214,9 +212,9 @@ public class CutsceneTests : GameTest
         World.Scene("FullCutscene");
         AnimatedIntro("Act 1", 2);
         Host.Run(1.9f);
-        Assert.Equal("FullCutscene", SceneName);
+        Assert.Equal("FullCutscene", World.ActiveScene);
         Assert.Empty(SteamScript.Unlocked);
-        Assert.True(Host.RunUntil(() => SceneName == "Act 1", 0.2f));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Act 1", 0.2f));
         Assert.Equal(new[] { "medal_02" }, SteamScript.Unlocked);
     }
 
@@ -233,7 +231,7 @@ public class CutsceneTests : GameTest
         Assert.InRange(anim.GetCurrentAnimatorStateInfo(0).normalizedTime, 0, 0.001f);
         Host.Run(1);
         Assert.InRange(aud.time, 0.9f, 1.1f);
-        Assert.True(Host.RunUntil(() => SceneName == "Act 2", 20));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Act 2", 20));
         Assert.Empty(SteamScript.Unlocked);
     }
 

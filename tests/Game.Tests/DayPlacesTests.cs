@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -8,8 +7,6 @@ using Xunit;
 public class DayPlacesTests : GameTest
 {
     Stage s;
-
-    static string Scene => SceneManager.GetActiveScene().name;
 
     static Dialogue Talk(params DialogueNode[] nodes) => World.Tree(nodes);
 
@@ -120,7 +117,7 @@ public class DayPlacesTests : GameTest
         MorningThroughTheCall();
         Assert.Equal("Call Pete", phone.name);
         s.RightClick(leave.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "Outside Apartment Building", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Outside Apartment Building", 10));
         Assert.Equal("Outside Apartment Building", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -142,7 +139,7 @@ public class DayPlacesTests : GameTest
         Assert.Equal("My phone.", s.Line);
         Next();
         s.RightClick(leave.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "Outside Apartment Building", 10));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Outside Apartment Building", 10));
     }
 
     // ---------------------------------------------------------------- S2 Office
@@ -230,7 +227,7 @@ public class DayPlacesTests : GameTest
         Next();
         s.RightClick(exit.gameObject);
         Host.Step();
-        Assert.Equal("Outside Cubicles", Scene);
+        Assert.Equal("Outside Cubicles", World.ActiveScene);
     }
 
     // An unanswered ring stops after five seconds and comes back ten seconds later; the silent phone is only looked
@@ -308,7 +305,7 @@ public class DayPlacesTests : GameTest
         Next();
         Assert.True(shots[2].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("DumbSmilePete"));
         Assert.True(shots[5].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("DumbSmile"));
-        Assert.True(Host.RunUntil(() => Scene == "beforeCredits", 4));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "beforeCredits", 4));
     }
 
     // A drawer item right-clicked in the seat is said by the clam's own interactable.
@@ -428,7 +425,7 @@ public class DayPlacesTests : GameTest
         Assert.Equal("Enter", bossDoor.name);
         s.RightClick(bossDoor.gameObject);
         Host.Step();
-        Assert.Equal("Bosses Hallway", Scene);
+        Assert.Equal("Bosses Hallway", World.ActiveScene);
     }
 
     // Waiting instead of asking ends Sheryl's talk on the seat line itself: its end sends Clam to the stool.
@@ -504,7 +501,7 @@ public class DayPlacesTests : GameTest
         Assert.Equal(10, PlayerPrefs.GetInt("InteractedWithBobby"));
         Assert.Null(s.Line);
         s.RightClick(toOffice.gameObject);
-        Assert.True(Host.RunUntil(() => Scene == "Bosses Office", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Bosses Office", 5));
     }
 
     // Turning Bobby down leaves InteractedWithBobby alone; the choices are made anew for a second talk.
@@ -552,8 +549,8 @@ public class DayPlacesTests : GameTest
         Assert.Null(s.Line);
         Assert.True(Host.RunUntil(() => s.player.transform.position.x <= -11, 4));
         Assert.True(Music.volume < 1);
-        Assert.Equal("Bosses Office", Scene);
-        Assert.True(Host.RunUntil(() => Scene == "FullCutscene", 5));
+        Assert.Equal("Bosses Office", World.ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "FullCutscene", 5));
     }
 
     // ---------------------------------------------------------------- S7 Pete
@@ -625,7 +622,7 @@ public class DayPlacesTests : GameTest
         Assert.Null(s.Line);
         Host.Run(1);
         Assert.Null(s.Line);
-        Assert.True(Host.RunUntil(() => Scene == "Last Scene", 3));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Last Scene", 3));
     }
 
     // A drawer item right-clicked during the talk is said over Clam and pulls the drawer; then Pete starts over.

@@ -1,12 +1,10 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // S25-S28: the lock, the night street, the knot shop and the night apartment.
 public class LatePlacesTests : GameTest
 {
-    static string Scene() => SceneManager.GetActiveScene().name;
 
     static bool InState(Component c, string state) => c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
@@ -56,10 +54,10 @@ public class LatePlacesTests : GameTest
         Assert.Equal(-6.82f + 2 * 1.77f, w[0].wheel.transform.position.y, 1);
         Host.Click(handle.transform.position);
         Assert.True(InState(handle, "HandleSuccess"));
-        Assert.Equal("LockPuzzle", Scene());
+        Assert.Equal("LockPuzzle", World.ActiveScene);
         handle.GetComponent<Animator>().Play("HandleSuccessDone");
         Host.Step();
-        Assert.Equal("Night Alley", Scene());
+        Assert.Equal("Night Alley", World.ActiveScene);
         Assert.Equal(12.4f, PlayerPrefs.GetFloat("clamX"));
         Assert.Contains("medal_16", SteamScript.Unlocked);
     }
@@ -93,10 +91,10 @@ public class LatePlacesTests : GameTest
         Host.Click(handle.transform.position);
         Assert.True(InState(handle, "HandleFail"));
         Host.Run(1);
-        Assert.Equal("LockPuzzle", Scene());
+        Assert.Equal("LockPuzzle", World.ActiveScene);
         handle.GoBack();
         Host.Step();
-        Assert.Equal("Night Alley", Scene());
+        Assert.Equal("Night Alley", World.ActiveScene);
         Assert.Equal(12.41f, PlayerPrefs.GetFloat("clamX"));
         Assert.Empty(SteamScript.Unlocked);
     }
@@ -142,7 +140,7 @@ public class LatePlacesTests : GameTest
         World.Choose(s.content, "Disagree, and then cheese.");
         Assert.Equal("Very good. Come on in.", s.Line);
         s.Skip();
-        Assert.Equal("Knot Shop", Scene());
+        Assert.Equal("Knot Shop", World.ActiveScene);
         Assert.Equal("true", PlayerPrefs.GetString("HaveEnteredDoor"));
     }
 
@@ -157,7 +155,7 @@ public class LatePlacesTests : GameTest
         Host.Run(0.5f);
         Assert.Null(s.Line);
         s.RightClick(Object.FindObjectsOfType<NightStreetInteractable>().First(i => i.name == exit).gameObject);
-        Assert.True(Host.RunUntil(() => Scene() == scene, 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == scene, 5));
         Assert.Equal(clamX, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -173,7 +171,7 @@ public class LatePlacesTests : GameTest
         Assert.Equal(new Vector3(3.68f, -3.9f, 0), new Vector3(s.player.transform.position.x, s.player.transform.position.y, 0));
         Assert.DoesNotContain(Object.FindObjectsOfType<NightStreetInteractable>(), i => i.name == "Go to Apartment");
         s.RightClick(door.gameObject);
-        Assert.True(Host.RunUntil(() => Scene() == "Knot Shop", 3));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Knot Shop", 3));
         Assert.Equal(2f, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -272,7 +270,7 @@ public class LatePlacesTests : GameTest
         Assert.Same(done, keeper.d);
 
         s.RightClick(Object.FindObjectsOfType<KnotInteractable>().First(i => i.name == "Go to Main Street").gameObject);
-        Assert.True(Host.RunUntil(() => Scene() == "Night Street", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Night Street", 5));
         Assert.Equal(3.68f, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -328,17 +326,6 @@ public class LatePlacesTests : GameTest
         return c;
     }
 
-    static void Drag(GameObject thing, Vector3 to)
-    {
-        Host.MouseAt(thing.transform.position);
-        Host.Press(0);
-        Host.Step();
-        Host.MouseAt(to);
-        Host.Step(2);
-        Host.Release(0);
-        Host.Step();
-    }
-
     static bool Playing(string name, string state) => Object.FindObjectsOfType<Animator>().First(a => a.name == name).GetCurrentAnimatorStateInfo(0).IsName(state);
 
     [Fact]
@@ -361,7 +348,7 @@ public class LatePlacesTests : GameTest
         s.inv.Items.Add(book);
         s.drawer.AddItem(book, true);
         s.drawer.CloseOrOpen();
-        Drag(GameObject.FindGameObjectsWithTag("ITEM IN DRAWER")[0], building.knot.transform.position);
+        World.Drag(GameObject.FindGameObjectsWithTag("ITEM IN DRAWER")[0], building.knot.transform.position);
         Assert.True(Host.RunUntil(() => building.book.activeSelf, 5));
         Assert.True(building.backArrow.activeSelf);
         Assert.False(interactables.activeSelf || s.drawer.gameObject.activeSelf);
@@ -420,7 +407,7 @@ public class LatePlacesTests : GameTest
         Assert.True(ropeOnGround == null);
 
         s.RightClick(Object.FindObjectsOfType<NightBuildingInteractable>().First(i => i.name == "Go to Main Street").gameObject);
-        Assert.True(Host.RunUntil(() => Scene() == "Night Street", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Night Street", 5));
         Assert.Equal(3, PlayerPrefs.GetInt("TalkedToCop"));
         Assert.Equal(-5.55f, PlayerPrefs.GetFloat("clamX"));
     }

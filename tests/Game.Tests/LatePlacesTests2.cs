@@ -1,13 +1,11 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 // S29-S32: the restaurant, the trap room, the ending and the puzzle board.
 public class LatePlacesTests2 : GameTest
 {
-    static string Scene() => SceneManager.GetActiveScene().name;
 
     static bool InState(Animator a, string state) => a.GetCurrentAnimatorStateInfo(0).IsName(state);
 
@@ -75,8 +73,8 @@ public class LatePlacesTests2 : GameTest
         Assert.Equal(" no u", s.Line);
         Assert.True(bosses[6].activeSelf && !voices[4].gameObject.activeSelf);
         s.Skip();
-        Assert.Equal("Restaurant", Scene());
-        Assert.True(Host.RunUntil(() => Scene() == "AfterRestaurant", 2));
+        Assert.Equal("Restaurant", World.ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "AfterRestaurant", 2));
     }
 
     [Fact]
@@ -163,7 +161,7 @@ public class LatePlacesTests2 : GameTest
         Assert.Equal("PLEASE ENTER, AND KEEP NOT PAYING ATTENTION TO YOUR GENERAL SURROUNDINGS.", s.Line);
         s.Skip();
         Assert.Null(s.Line);
-        Assert.True(Host.RunUntil(() => Scene() == "Next Level", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Next Level", 5));
     }
 
     [Theory]
@@ -353,7 +351,7 @@ public class LatePlacesTests2 : GameTest
         s.Skip();
         Assert.Contains("medal_10", SteamScript.Unlocked);
         s.Skip();
-        Assert.True(Host.RunUntil(() => Scene() == "LastCubicle", 2));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "LastCubicle", 2));
     }
 
     // ---- S32 Puzzle board ----
@@ -399,17 +397,6 @@ public class LatePlacesTests2 : GameTest
         return s;
     }
 
-    static void Drag(GameObject thing, Vector3 to)
-    {
-        Host.MouseAt(thing.transform.position);
-        Host.Press(0);
-        Host.Step();
-        Host.MouseAt(to);
-        Host.Step();
-        Host.Release(0);
-        Host.Step();
-    }
-
     // Clicks the opening line away before it is typed out, opens the board and talks through its lines.
     void OpenBoard(Stage s)
     {
@@ -429,7 +416,7 @@ public class LatePlacesTests2 : GameTest
     void Place(int count)
     {
         for (int i = 0; i < count; i++)
-            Drag(notes[i].gameObject, cells[i].transform.position);
+            World.Drag(notes[i].gameObject, cells[i].transform.position);
     }
 
     [Fact]
@@ -450,7 +437,7 @@ public class LatePlacesTests2 : GameTest
         Assert.False(grid.gameObject.activeSelf || board.activeSelf);
         Assert.True(door.activeSelf && s.player.GetComponent<SpriteRenderer>().enabled);
         s.Skip();
-        Assert.True(Host.RunUntil(() => Scene() == "Act 3", 8));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Act 3", 8));
         Host.Run(0.5f);
         Assert.True(s.music.aud.volume < 1);
     }
@@ -474,12 +461,12 @@ public class LatePlacesTests2 : GameTest
     {
         Stage s = PuzzleRoom();
         OpenBoard(s);
-        Drag(notes[0].gameObject, cells[0].transform.position + new Vector3(0.4f, 0.3f, 0));
+        World.Drag(notes[0].gameObject, cells[0].transform.position + new Vector3(0.4f, 0.3f, 0));
         Assert.Equal(cells[0].transform.position, notes[0].transform.position);
         Host.Step();
         Assert.Equal("Patrov", grid.listOfPositions[0]);
         Vector3 whereCell = cells[4].transform.position + new Vector3(0.3f, 0, 0);
-        Drag(notes[0].gameObject, whereCell);
+        World.Drag(notes[0].gameObject, whereCell);
         Assert.True(Vector3.Distance(whereCell, notes[0].transform.position) < 0.001f);
         Host.Step();
         Assert.Equal("", grid.listOfPositions[0]);

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The places of the club's back rooms and of the night: S19 Backroom, S20 Theatre, S21 Real backroom, S22 Night cafe,
@@ -9,10 +8,6 @@ public class NightPlacesTests : GameTest
 {
     Stage s;
 
-    static string ActiveScene => SceneManager.GetActiveScene().name;
-
-    static GameObject InDrawer(string name) => GameObject.FindGameObjectsWithTag("ITEM IN DRAWER").FirstOrDefault(g => g.name == name);
-
     void Until(string line) => Assert.True(Host.RunUntil(() => s.Line == line, 10), "waited for \"" + line + "\", saw \"" + s.Line + "\"");
 
     // Waits for the line, then clicks past it.
@@ -20,18 +15,6 @@ public class NightPlacesTests : GameTest
     {
         Until(line);
         s.Skip();
-    }
-
-    // Drags a drawer item onto a thing and lets go.
-    static void Drag(string item, GameObject onto)
-    {
-        Host.MouseAt(InDrawer(item).transform.position);
-        Host.Press(0);
-        Host.Step();
-        Host.MouseAt(onto.transform.position);
-        Host.Step();
-        Host.Release(0);
-        Host.Step();
     }
 
     // ---------- S19 Backroom ----------
@@ -84,11 +67,11 @@ public class NightPlacesTests : GameTest
         Assert.True(goBack == null);
         Assert.True(gangsters.GetComponent<Animator>().GetBool("Walking"));
 
-        Drag("Drink", InDrawer("The Sledgehammer Moustache"));
+        World.Drag(World.InDrawer("Drink"), World.InDrawer("The Sledgehammer Moustache").transform.position);
         Assert.Equal("Spiked Drink added to inventory.", s.alert.Text.text);
         Assert.True(tut.GetComponent<Animator>().GetBool("done"));
 
-        Drag("Spiked Drink", table);
+        World.Drag(World.InDrawer("Spiked Drink"), table.transform.position);
         Assert.True(drink.activeSelf);
         Assert.Equal(1, PlayerPrefs.GetInt("drinkPlaced"));
         Assert.True(tut.GetComponent<Animator>().GetBool("done2"));
@@ -98,7 +81,7 @@ public class NightPlacesTests : GameTest
         s.inv.Items.Add(lighter);
         s.drawer.AddItem(lighter, true);
         Host.Step();
-        Drag("Lighter", drink);
+        World.Drag(World.InDrawer("Lighter"), drink.transform.position);
         Assert.True(drink.GetComponent<Animator>().GetBool("Burning"));
         Assert.True(drink.transform.GetChild(0).gameObject.activeSelf);
         Assert.False(tut.activeSelf);
@@ -116,7 +99,7 @@ public class NightPlacesTests : GameTest
 
         s.RightClick(door.gameObject);
         Host.Step();
-        Assert.Equal("RealBackroom", ActiveScene);
+        Assert.Equal("RealBackroom", World.ActiveScene);
         Assert.Equal("RealBackroom", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -152,14 +135,14 @@ public class NightPlacesTests : GameTest
         Past("A lighter.");
         Past("I should take it. Could come in handy.");
         Assert.Equal(new[] { lighter }, s.inv.Items);
-        Assert.NotNull(InDrawer("Lighter"));
+        Assert.NotNull(World.InDrawer("Lighter"));
         Assert.Equal("Lighter added to inventory.", s.alert.Text.text);
         Assert.Equal(1, PlayerPrefs.GetInt("lighterGet"));
         Assert.True(lighterThing == null);
         Assert.Null(s.Line);
 
         s.RightClick(goBack);
-        Assert.True(Host.RunUntil(() => ActiveScene == "Theatre", 5));
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Theatre", 5));
         Assert.Equal(7.56f, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -223,7 +206,7 @@ public class NightPlacesTests : GameTest
         Past("Could you spare a light?");
         Past("Ah, fine! Maybe this will make you lighten up!");
         Assert.Equal(new[] { matches }, s.inv.Items);
-        Assert.NotNull(InDrawer("Matches"));
+        Assert.NotNull(World.InDrawer("Matches"));
         Assert.Equal("Matches added to inventory.", s.alert.Text.text);
         Assert.Same(crowdAgain, crowd.d);
         Past("Sorry.");
@@ -240,7 +223,7 @@ public class NightPlacesTests : GameTest
         Theatre(-7.56f);
         Host.Step();
         s.RightClick(exits.First(e => e.name == exit));
-        Assert.True(Host.RunUntil(() => ActiveScene == scene, 10), ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == scene, 10), World.ActiveScene);
     }
 
     [Fact]
@@ -258,7 +241,7 @@ public class NightPlacesTests : GameTest
         Assert.Equal(5f, s.player.transform.position.x);
 
         // A drawer item is spoken for by the scene's own thought object.
-        s.RightClick(InDrawer("Matches"));
+        s.RightClick(World.InDrawer("Matches"));
         Assert.Equal("Matches.", s.Line);
         Assert.Equal(Color.white, s.text.color);
     }
@@ -310,7 +293,7 @@ public class NightPlacesTests : GameTest
         Until("THE SNACKY BAY PRIME MAYONNAISE COMPANY RECORDS OFFICE.");
         s.Skip();
         Assert.True(black.activeSelf);
-        Assert.Equal("Rooftop", ActiveScene);
+        Assert.Equal("Rooftop", World.ActiveScene);
         Assert.Equal("Rooftop", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -321,14 +304,14 @@ public class NightPlacesTests : GameTest
         s.inv.Items.Add(World.Item("Business Card", "+My card. Clam, private eye."));
         Host.Step();
         Until("Who goes there?");
-        s.RightClick(InDrawer("Business Card"));
+        s.RightClick(World.InDrawer("Business Card"));
         Assert.Equal("Who goes there?", s.Line);
         Assert.False(s.drawer._IdleDown);
         s.Skip();
         Past("Just a clam.");
         Past("And I worked at a mayonnaise factory!");
 
-        s.RightClick(InDrawer("Business Card"));
+        s.RightClick(World.InDrawer("Business Card"));
         Assert.Equal("My card. Clam, private eye.", s.Line);
         Assert.Equal(Color.white, s.text.color);
         Assert.True(s.drawer._IdleDown);
@@ -380,7 +363,7 @@ public class NightPlacesTests : GameTest
         Assert.False(storyCard.activeSelf);
         Past("Lastly, I need a hook.");
         Assert.Equal(1, PlayerPrefs.GetInt("TalkedToBilly"));
-        Assert.Equal("MiddleOfTheGame", ActiveScene);
+        Assert.Equal("MiddleOfTheGame", World.ActiveScene);
     }
 
     [Fact]
@@ -398,7 +381,7 @@ public class NightPlacesTests : GameTest
         Past("I did.");
         Past("Sure thing, my dude.");
         Assert.Equal(new[] { hook }, s.inv.Items);
-        Assert.NotNull(InDrawer("Hook"));
+        Assert.NotNull(World.InDrawer("Hook"));
         Assert.Equal("Hook added to inventory.", s.alert.Text.text);
         Assert.Equal(2, PlayerPrefs.GetInt("TalkedToBilly"));
         Assert.Null(s.Line);
@@ -412,7 +395,7 @@ public class NightPlacesTests : GameTest
         NightCafe(-8.2f);
         Host.Step();
         s.RightClick(cafeExits.First(e => e.name == exit));
-        Assert.True(Host.RunUntil(() => ActiveScene == scene, 10), ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == scene, 10), World.ActiveScene);
         Assert.Equal(clamX, PlayerPrefs.GetFloat("clamX"));
     }
 
@@ -426,7 +409,7 @@ public class NightPlacesTests : GameTest
         Until("Time for a break-in.");
         Assert.Equal(5f, s.player.transform.position.x);
         s.Skip();
-        Assert.Equal("BreakInCutscene1", ActiveScene);
+        Assert.Equal("BreakInCutscene1", World.ActiveScene);
     }
 
     // ---------- S23 Middle of the game ----------
@@ -486,7 +469,7 @@ public class NightPlacesTests : GameTest
         Past("You found it!");
         Past("Back to our regularly scheduled programming.");
         Assert.Equal(-2.7f, PlayerPrefs.GetFloat("clamX"));
-        Assert.Equal("Night Cafe", ActiveScene);
+        Assert.Equal("Night Cafe", World.ActiveScene);
         Assert.Equal("MiddleOfTheGame", PlayerPrefs.GetString("PrevScene"));
     }
 
@@ -496,7 +479,7 @@ public class NightPlacesTests : GameTest
         OldLadyMain1 clam = OldLady<OldLadyMain1>(Opening, FindIt, Found);
         s.inv.Items.Add(World.Item("Hook", "+A hook."));
         Host.Step();
-        Assert.NotNull(InDrawer("Hook"));
+        Assert.NotNull(World.InDrawer("Hook"));
         Past("Hello there, dear.");
         Past("Welcome to the middle of the game.");
         Host.Run(3.1f);
@@ -506,7 +489,7 @@ public class NightPlacesTests : GameTest
         Assert.False(findTheFish.activeSelf);
         Past("You found it!");
         Past("Back to our regularly scheduled programming.");
-        Assert.Equal("Night Cafe", ActiveScene);
+        Assert.Equal("Night Cafe", World.ActiveScene);
     }
 
     [Fact]
@@ -562,7 +545,7 @@ public class NightPlacesTests : GameTest
         s.RightClick(alleyDesk);
         Past("Just some old papers.");
         Past("Not exactly sure what I was looking for, but whatever it was, I think I found it!");
-        Assert.Equal("LockPuzzle", ActiveScene);
+        Assert.Equal("LockPuzzle", World.ActiveScene);
         Assert.Equal("LockPuzzle", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -574,7 +557,7 @@ public class NightPlacesTests : GameTest
         Host.Step();
         Past("The floor plans to the entire SNACKY BAY PRIME MAYONNAISE Office Building(tm)!");
         Assert.Contains(plans, s.inv.Items);
-        Assert.NotNull(InDrawer("Floor Plans"));
+        Assert.NotNull(World.InDrawer("Floor Plans"));
         Assert.Equal("Floor Plans added to inventory.", s.alert.Text.text);
         Assert.True(alleyDesk == null);
 
@@ -582,7 +565,7 @@ public class NightPlacesTests : GameTest
         Assert.Contains("medal_05", SteamScript.Unlocked);
         Assert.Equal(5f, s.player.transform.position.x);
         s.Skip();
-        Assert.Equal("BreakInCutscene1", ActiveScene);
+        Assert.Equal("BreakInCutscene1", World.ActiveScene);
     }
 
     [Fact]
@@ -596,7 +579,7 @@ public class NightPlacesTests : GameTest
         Assert.Null(s.Line);
 
         s.RightClick(toCafe);
-        Assert.True(Host.RunUntil(() => ActiveScene == "Night Cafe", 10), ActiveScene);
+        Assert.True(Host.RunUntil(() => World.ActiveScene == "Night Cafe", 10), World.ActiveScene);
         Assert.Equal(3.6f, PlayerPrefs.GetFloat("clamX"));
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 // The street places: the vendors (S8), outside the building at evening (S9), outside the cafe before (S10) and after
@@ -11,8 +10,6 @@ public class StreetPlacesTests : GameTest
     Stage s;
 
     static void Until(Func<bool> condition, float seconds = 20) => Assert.True(Host.RunUntil(condition, seconds));
-
-    static string Scene => SceneManager.GetActiveScene().name;
 
     // Waits for the line, then clicks it away a moment later.
     void Next(string shown)
@@ -132,7 +129,7 @@ public class StreetPlacesTests : GameTest
         Assert.Equal(Over(green.gameObject).x, s.text.transform.position.x);
         Next("Sucker!");
         s.RightClick(toCafe);
-        Until(() => Scene == "Outside Cafe");
+        Until(() => World.ActiveScene == "Outside Cafe");
         Assert.Equal("0 ", PlayerPrefs.GetString("SavedItems"));
     }
 
@@ -215,7 +212,7 @@ public class StreetPlacesTests : GameTest
         Next("The lamp is out.");
         Assert.Null(s.Line);
         s.RightClick(toStreet);
-        Until(() => Scene == "Main Street");
+        Until(() => World.ActiveScene == "Main Street");
         Assert.Equal("Main Street", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -264,7 +261,7 @@ public class StreetPlacesTests : GameTest
         Next("Here we are.");
         Next("Pete's probably waiting for me inside.");
         s.RightClick(inside);
-        Until(() => Scene == "Cafe");
+        Until(() => World.ActiveScene == "Cafe");
         Assert.Equal("Outside Cafe", PlayerPrefs.GetString("PrevScene"));
     }
 
@@ -293,7 +290,7 @@ public class StreetPlacesTests : GameTest
         Assert.Equal("cafe", music.clip.name);
         Assert.True(music.isPlaying);
         s.RightClick(alley);
-        Until(() => Scene == "Box Alley");
+        Until(() => World.ActiveScene == "Box Alley");
         Assert.Equal("Box Alley", PlayerPrefs.GetString("SavedScene"));
     }
 
@@ -326,7 +323,7 @@ public class StreetPlacesTests : GameTest
         Assert.Equal(jelly.textColor, s.text.color);
         Next("Not bad, mister!");
         s.RightClick(alley);
-        Until(() => Scene == "Box Alley");
+        Until(() => World.ActiveScene == "Box Alley");
     }
 
     // ---- S12 Cafe ----
@@ -449,8 +446,8 @@ public class StreetPlacesTests : GameTest
         Next("... Where'd you go?");
         Next("Could use a bite to eat.");
         Host.Run(5);
-        Assert.True(black.color.a > 0.4f && Scene == "Main Street");
-        Until(() => Scene == "Outside Club", 6);
+        Assert.True(black.color.a > 0.4f && World.ActiveScene == "Main Street");
+        Until(() => World.ActiveScene == "Outside Club", 6);
     }
 
     // Leaving while the street still fades in from black: the fade-out wins and the club loads.
@@ -466,7 +463,7 @@ public class StreetPlacesTests : GameTest
         Host.Step();
         Host.Run(2);
         s.Skip();
-        Until(() => Scene == "Outside Club", 12);
+        Until(() => World.ActiveScene == "Outside Club", 12);
     }
 
     // ---- S33 Template room ----
