@@ -26,9 +26,7 @@ namespace UnityEngine.UI
 
     public class Selectable : MonoBehaviour
     {
-        internal static Selectable selected;
-
-        public virtual void Select() => selected = this;
+        public virtual void Select() { }
     }
 
     public class Button : Selectable
