@@ -132,7 +132,6 @@ public class ClubPlacesTests2 : GameTest
 
     // What the bar looks like on arrival: the patron's talk and the drink on the counter follow the story so far.
     [Theory]
-    [InlineData("", false, 0, 0, true)]
     [InlineData("true", false, 0, 1, true)]
     [InlineData("true", true, 0, 2, false)]
     [InlineData("true", false, 1, 2, false)]

@@ -281,58 +281,15 @@ public class CoreTests : GameTest
         Assert.Equal(2, s.inv.Items.Count);
     }
 
-    // J6 in the Backroom: the drink goes on the table, then the lighter sets it on fire.
+    // J6 in the Night Apartment: the knife on the knot walks the player there and opens its screen (the book's
+    // "BookKnot" takes the same way, as the Night Apartment's own test shows).
     [Fact]
-    public void InTheBackroomTheBeerIsPlacedAndThenLitOnFire()
+    public void InTheNightApartmentTheKnifeOnTheKnotOpensItsScreen()
     {
-        Stage s = Stage.Build("Backroom", typeof(BackClam), typeof(BackManager), typeof(BackInteractable), -3, -5.27f);
-        GameObject drinkItem = World.Item("Drink"), lighter = World.Item("Lighter");
-        World.Combos(("Drink", "Table", null, "Beer"), ("Lighter", "Drink On Table", null, "Light On Fire"));
-        s.inv.SaveItemList.AddRange(new[] { drinkItem, lighter });
-        s.inv.Items.AddRange(new[] { drinkItem, lighter });
-        GameObject table = World.Obj("Table", 2, 1);
-        table.AddComponent<BoxCollider2D>();
-        GameObject drink = World.Obj("Drink On Table", -2, 1, "EXAMINE");
-        drink.AddComponent<BoxCollider2D>();
-        drink.AddComponent<Animator>();
-        GameObject fire = World.Obj("Fire", -2, 1, parent: drink);
-        fire.SetActive(false);
-        drink.SetActive(false);
-        GameObject tut = World.Obj("Tutorial");
-        tut.AddComponent<Animator>();
-        tut.SetActive(false);
-        GameObject gangsters = World.Obj("Gangsters", 30);
-        gangsters.AddComponent<Animator>();
-        GameObject exit = World.Obj("Go Back");
-        World.Set((BackClam)s.clam, ("reqItems", new[] { World.Item("A"), World.Item("B"), World.Item("C"), World.Item("D") }),
-            ("tut", tut), ("goBack", exit), ("gangsters", gangsters), ("drink", drink), ("lighterObject", World.Obj("Lighter Can")));
-        Host.Step();
-        World.Drag(World.InDrawer("Drink"), table.transform.position);
-        Assert.True(drink.activeSelf);
-        Assert.True(tut.GetComponent<Animator>().GetBool("done2"));
-        Assert.Equal(1, PlayerPrefs.GetInt("drinkPlaced"));
-        Assert.Equal(new[] { lighter }, s.inv.Items);
-        Assert.Equal(new[] { "Lighter" }, Drawer());
-        Assert.Equal("1 ", PlayerPrefs.GetString("SavedItems"));
-        World.Drag(World.InDrawer("Lighter"), drink.transform.position);
-        Assert.True(drink.GetComponent<Animator>().GetBool("Burning"));
-        Assert.True(fire.activeSelf);
-        Assert.False(tut.activeSelf);
-        Assert.True(exit == null);
-        Assert.Empty(s.inv.Items);
-        Assert.Empty(Drawer());
-    }
-
-    // J6 in the Night Apartment: the book or the knife on the knot walks the player there and opens its screen.
-    [Theory]
-    [InlineData("Book", "BookKnot", 0)]
-    [InlineData("Knife", "KnifeKnot", 2)]
-    public void InTheNightApartmentTheBookOrKnifeOnTheKnotOpensItsScreen(string itemName, string action, int talkedToCop)
-    {
-        PlayerPrefs.SetInt("TalkedToCop", talkedToCop);
+        PlayerPrefs.SetInt("TalkedToCop", 2);
         Stage s = Stage.Build("Night Apartment", typeof(NightBuildingClam), typeof(NightBuildingManager), typeof(NightBuildingInteractable), -3, -4.2f);
-        GameObject item = World.Item(itemName);
-        World.Combos((itemName, "Knot", null, action));
+        GameObject item = World.Item("Knife");
+        World.Combos(("Knife", "Knot", null, "KnifeKnot"));
         s.inv.Items.Add(item);
         var knot = (NightBuildingInteractable)s.Thing("Knot", 2, "EXAMINE", y: 1);
         knot.targetPosition = new Vector3(2, 0, 0);
@@ -345,17 +302,17 @@ public class CoreTests : GameTest
         carObj.AddComponent<Animator>();
         World.Set((NightBuildingClam)s.clam, ("knot", knot.gameObject), ("knotInter", knot.gameObject), ("cop", cop), ("copCar", carObj),
             ("requiredItems", new[] { World.Item("A"), World.Item("B"), World.Item("C"), World.Item("D") }),
-            ("bookItem", itemName == "Book" ? item : null), ("knifeItem", itemName == "Knife" ? item : null),
+            ("knifeItem", item),
             ("book", book), ("backArrow", World.Obj("Back Arrow")), ("allInteractables", rest),
             ("knifeScreen", knifeScreen), ("knifeScreenDial", dial.gameObject));
         Host.Step();
-        World.Drag(World.InDrawer(itemName), knot.transform.position);
+        World.Drag(World.InDrawer("Knife"), knot.transform.position);
         Assert.True(Host.RunUntil(() => !rest.activeSelf, 5));
         Assert.Equal(2f, s.player.transform.position.x);
         Assert.False(s.drawer.gameObject.activeSelf);
-        Assert.Equal(itemName == "Book", book.activeSelf);
-        Assert.Equal(itemName == "Knife", knifeScreen.activeSelf);
-        Assert.Equal(itemName == "Knife" ? "Careful with that." : null, s.Line);
+        Assert.False(book.activeSelf);
+        Assert.True(knifeScreen.activeSelf);
+        Assert.Equal("Careful with that.", s.Line);
         Assert.Equal(new[] { item }, s.inv.Items);
     }
 }

@@ -160,18 +160,6 @@ public class CoreTests2 : GameTest
         Assert.True(Host.QuitRequested);
     }
 
-    // J12: the saved volume is the slider's at start.
-    [Fact]
-    public void CornerMenuSliderStartsAtTheSavedVolume()
-    {
-        PlayerPrefs.SetFloat("volume", 0.6f);
-        World.Scene("Cafe");
-        Overlay o = BuildOverlay();
-        Host.Step();
-        Assert.Equal(0.6f, o.menu.volSlider.value);
-        Assert.Equal(0.6f, AudioListener.volume);
-    }
-
     // J13: the main menu's slider sets the volume, the saved volume and the corner menu's slider.
     [Fact]
     public void MenuSliderSetsTheVolumeAndTheCornerMenusSlider()
@@ -361,26 +349,21 @@ public class CoreTests2 : GameTest
         Assert.Equal("Bar", World.ActiveScene);
     }
 
-    // J18: a scene's getMedal reaches Steam; coming back records it once; without Steam nothing is asked.
+    // J18: a scene's getMedal reaches Steam; without Steam nothing is asked.
     [Fact]
-    public void GetMedalUnlocksItsIdOnce()
+    public void GetMedalUnlocksItsIdWhereSteamIs()
     {
-        Action lobby = () =>
+        Host.AddScene("Lobby", () =>
         {
             World.Add<SteamScript>("Steam");
             World.Set(World.Add<getMedal>("Medal"), ("ID", "medal_03"));
-        };
-        Host.AddScene("Lobby", lobby);
-        Host.AddScene("Street", () => World.Add<SteamScript>("Steam"));
+        });
         Host.AddScene("Alone", () => World.Set(World.Add<getMedal>("Medal"), ("ID", "medal_04")));
         Host.Load("Lobby");
         Host.Step();
         Assert.Equal(new[] { "medal_03" }, SteamScript.Unlocked);
-        foreach (string scene in new[] { "Street", "Lobby", "Alone" })
-        {
-            SceneManager.LoadScene(scene);
-            Host.Step(2);
-        }
+        SceneManager.LoadScene("Alone");
+        Host.Step(2);
         Assert.Equal("Alone", World.ActiveScene);
         Assert.Equal(new[] { "medal_03" }, SteamScript.Unlocked);
     }

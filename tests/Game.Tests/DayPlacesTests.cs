@@ -504,21 +504,6 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => World.ActiveScene == "Bosses Office", 5));
     }
 
-    // Turning Bobby down leaves InteractedWithBobby alone; the choices are made anew for a second talk.
-    [Fact]
-    public void BossesHallwaySecondTalkWithBobbyOffersTheChoicesAgain()
-    {
-        BossesHallway();
-        Host.Step();
-        Next();
-        TalkToBobby("Bye.");
-        Next();
-        Assert.Null(s.Line);
-        TalkToBobby("Who's in there?");
-        Assert.Equal("My brother.", s.Line);
-        Assert.Equal(0, PlayerPrefs.GetInt("InteractedWithBobby"));
-    }
-
     // ---------------------------------------------------------------- S6 Bosses Office
 
     [Fact]

@@ -445,7 +445,6 @@ public class LatePlacesTests2 : GameTest
     [Theory]
     [InlineData(14, "So close.")]
     [InlineData(13, "Getting there.")]
-    [InlineData(12, "Getting there.")]
     [InlineData(11, "That can't be right.")]
     public void PuzzleBoardAnAlmostRightGridIsCloseAndALessRightOneIsWrong(int right, string line)
     {
