@@ -422,9 +422,9 @@ namespace UnityEngine
         }
 
         // Serialized fields are copied: public or [SerializeField] fields of the game's classes, all of the engine's own.
-        internal static void CopyFields(object from, object to, Dictionary<Object, Object> map)
+        static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+            for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 bool engine = t.Assembly == typeof(Host).Assembly;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
