@@ -3,6 +3,9 @@ using UnityEngine;
 public class FishScript : MonoBehaviour {
 
 	void OnMouseDown () {
-		FindObjectOfType<OldLadyMain> ().fishClick ();
+		if (FindObjectOfType<OldLadyMain> () != null)
+			FindObjectOfType<OldLadyMain> ().fishClick ();
+		else
+			FindObjectOfType<OldLadyMain1> ().fishClick ();
 	}
 }

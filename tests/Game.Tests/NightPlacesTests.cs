@@ -474,9 +474,9 @@ public class NightPlacesTests : GameTest
     }
 
     [Fact]
-    public void MiddleOfTheGameVariantFillsTheDrawerAndRunsTheSameStory()
+    public void MiddleOfTheGameVariantFillsTheDrawerAndItsFishClickLeadsBackToTheCafe()
     {
-        OldLadyMain1 clam = OldLady<OldLadyMain1>(Opening, FindIt, Found);
+        OldLady<OldLadyMain1>(Opening, FindIt, Found);
         s.inv.Items.Add(World.Item("Hook", "+A hook."));
         Host.Step();
         Assert.NotNull(World.InDrawer("Hook"));
@@ -485,10 +485,11 @@ public class NightPlacesTests : GameTest
         Host.Run(3.1f);
         Past("So, here we are: Find the fish!");
         Assert.True(findTheFish.activeSelf);
-        clam.fishClick();
+        Host.Click(fish.transform.position);
         Assert.False(findTheFish.activeSelf);
         Past("You found it!");
         Past("Back to our regularly scheduled programming.");
+        Assert.Equal(-2.7f, PlayerPrefs.GetFloat("clamX"));
         Assert.Equal("Night Cafe", World.ActiveScene);
     }
 
