@@ -199,7 +199,14 @@ public class BossInteractable : MonoBehaviour {
                 {
                     for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i,i, 0.9f);
+                        for (int o = 0; o < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; o++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[o].activeSelf)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i,o, 0.9f);
+                                break;
+                            }
+                        }
                         
                     }
                 }

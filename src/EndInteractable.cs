@@ -173,7 +173,12 @@ public class EndInteractable : MonoBehaviour {
                     for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++) {
 
                         //This is for only one options step
-                        createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, i, 0.9f);
+                        for (int u = 0; u < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; u++) {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[u].activeSelf) {
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, u, 0.9f);
+                                break;
+                            }
+                        }
 
                     }
 

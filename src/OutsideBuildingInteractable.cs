@@ -155,7 +155,13 @@ public class OutsideBuildingInteractable : MonoBehaviour {
                     }
                 } else {
                     for (int i = 0; i < currentNode.options.Length; i++) {
-                        createButton(currentNode.options[i].link, currentNode.options[i].text[0], i, i, 0.9f);
+                        for (int x = 0; x < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; x++) {
+                            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[x];
+                            if (!button.activeSelf) {
+                                createButton(currentNode.options[i].link, currentNode.options[i].text[0], i, x, 0.9f);
+                                break;
+                            }
+                        }
                     }
                 }
             }

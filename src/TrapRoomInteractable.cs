@@ -244,8 +244,15 @@ public class TrapRoomInteractable : MonoBehaviour
                     // If the only option is not a link, it is shown as a button
                     for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[i].link,
-                                d.GetNode(DialogueID.ToString()).options[i].text[0], i, i, 0.9f);
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+                        {
+                            if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf == false)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link,
+                                        d.GetNode(DialogueID.ToString()).options[i].text[0], i, j, 0.9f);
+                                break;
+                            }
+                        }
                     }
                 }
             }

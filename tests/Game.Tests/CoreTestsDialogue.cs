@@ -102,6 +102,30 @@ public class CoreTestsDialogue : GameTest
         Assert.Empty(World.Shown(s.content));
     }
 
+    // J8: a node's one choice takes a free button, not the slot of the held item's choice before it.
+    [Fact]
+    public void ANodesOneChoiceShowsBesideAHeldItemsChoiceAndEachLeadsToItsOwnNode()
+    {
+        Room();
+        DialogueNode hi = World.Node("0", new[] { "=Hi." }, World.Option("Ask about the dog", "1"));
+        hi.inventoryOptions.Add(new InventoryOption { itemName = "Case File", inGameName = "Show the case file", link = "2" });
+        DefaultInteractable crab = Npc("Crab", 3, World.Tree(hi, World.Node("1", new[] { "=A good dog." }, World.Option("Link", "0")),
+            World.Node("2", new[] { "=A thick file." })));
+        Host.Step();
+        s.inv.Items.Add(World.Item("Case File"));
+        s.RightClick(crab.gameObject);
+        Assert.True(Host.RunUntil(() => s.Line == "Hi.", 3));
+        s.Skip();
+        Assert.Equal(new[] { "Show the case file", "Ask about the dog" }, Labels());
+        World.Choose(s.content, "Ask about the dog");
+        Assert.Equal("A good dog.", s.Line);
+        s.Skip();
+        s.Skip();
+        Assert.Equal(new[] { "Show the case file", "Ask about the dog" }, Labels());
+        World.Choose(s.content, "Show the case file");
+        Assert.Equal("A thick file.", s.Line);
+    }
+
     // J9
     [Fact]
     public void ALeftClickBelowTheDrawerWalksAlongXWithinTheBounds()
