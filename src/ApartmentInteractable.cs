@@ -185,7 +185,14 @@ public class ApartmentInteractable : MonoBehaviour
                 }
                 else
                     for(int i = 0; i < node.options.Length; i++)
-                        createButton(node.options[i].link, node.options[i].text[0], i, i, .9f);
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
+                            {
+                                createButton(node.options[i].link, node.options[i].text[0], i, j, .9f);
+                                break;
+                            }
+                        }
             }
             if (d.GetNode(DialogueID.ToString()).options.Length == 0)
             {

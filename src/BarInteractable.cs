@@ -189,7 +189,14 @@ public class BarInteractable : MonoBehaviour
                 {
                     for (int n = 0; n < d.GetNode(DialogueID.ToString()).options.Length; n++)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[n].link, d.GetNode(DialogueID.ToString()).options[n].text[0], n, n, 0.9f);
+                        for (int bp = 0; bp < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; bp++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[bp].activeSelf)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[n].link, d.GetNode(DialogueID.ToString()).options[n].text[0], n, bp, 0.9f);
+                                break;
+                            }
+                        }
                     }
                 }
             }

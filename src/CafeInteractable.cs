@@ -178,7 +178,14 @@ public class CafeInteractable : MonoBehaviour
                 {
                     for (int ii = 0; ii < d.GetNode(DialogueID.ToString()).options.Length; ii ++)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[ii].link, d.GetNode(DialogueID.ToString()).options[ii].text[0], ii, ii, 0.9f);
+                        for (int i = 0; i < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; i++)
+                        {
+                            if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[i].activeSelf == false)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[ii].link, d.GetNode(DialogueID.ToString()).options[ii].text[0], ii, i, 0.9f);
+                                break;
+                            }
+                        }
                     }
                 }
             }

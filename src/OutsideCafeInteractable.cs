@@ -225,7 +225,14 @@ public class OutsideCafeInteractable : MonoBehaviour
 				{
 					for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++)
 					{
-						createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, i, .9f);
+						for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
+						{
+							if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
+							{
+								createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, j, .9f);
+								break;
+							}
+						}
 					}
 				}
 			}

@@ -204,7 +204,14 @@ public class TheatreInteractable : MonoBehaviour
                 {
                     for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, i, .9f);
+                        for (int x = 0; x < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; x++)
+                        {
+                            if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[x].activeSelf == false)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, x, .9f);
+                                break;
+                            }
+                        }
                     }
                 }
 

@@ -187,7 +187,14 @@ public class interactableStreet : MonoBehaviour {
                     int z = 0;
                     while (z < d.GetNode(DialogueID.ToString()).options.Length)
                     {
-                        createButton(d.GetNode(DialogueID.ToString()).options[z].link, d.GetNode(DialogueID.ToString()).options[z].text[0], z, z, 0.9f);
+                        for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
+                        {
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
+                            {
+                                createButton(d.GetNode(DialogueID.ToString()).options[z].link, d.GetNode(DialogueID.ToString()).options[z].text[0], z, p, 0.9f);
+                                break;
+                            }
+                        }
                         z++;
                     }
                 }
