@@ -214,7 +214,6 @@ public class ApartmentManager : MonoBehaviour
 
                 letterCounter++;
 
-                typeDelay = Time.time + textSpeed;
 
         }
 

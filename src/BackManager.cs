@@ -223,10 +223,6 @@ public class BackManager : MonoBehaviour
             }
 
             letterCounter++; //newLetter fi yo
-            // This runs after the branch above, so every character, spaces included, is followed
-            // by textSpeed seconds, with at most one character per frame. At the default 0.05, a
-            // 40-character raw line takes about 2 seconds.
-            typeDelay = Time.time + textSpeed; //add delay for leetters
         }
     }
 

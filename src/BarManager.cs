@@ -238,9 +238,7 @@ public class BarManager : MonoBehaviour
                 typeDelay = (Time.time + textSpeed);
             }
 
-            // After this step, the next character is processed once textSpeed seconds have passed.
             letterCounter += 1;
-            typeDelay = Time.time + textSpeed;
             
         }
     }

@@ -249,9 +249,7 @@ public class BarManager1 : MonoBehaviour
                 typeDelay = (Time.time + textSpeed);
             }
 
-            // After this step, the next character waits textSpeed seconds.
             letterCounter += 1;
-            typeDelay = Time.time + textSpeed;
 
         }
     }

@@ -226,7 +226,6 @@ public class BoxAlleyManager : MonoBehaviour
             // Markers also cost one step each, so they take textSpeed time even though dText hides
             // them.
             letterCounter += 1;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -223,9 +223,8 @@ public class CafeManager : MonoBehaviour {
             if (textDialogue[currentSentence][letterCounter] == ' ') { typeDelay = Time.time + (textSpeed * 2f); }
             else { typeDelay = Time.time + (textSpeed * 1); }
 
-            //adds one to our letter counter, and resets our delay between characters
+            //adds one to our letter counter
             letterCounter += 1;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -124,7 +124,6 @@ public class CubicleManager : MonoBehaviour
                 else typeDelay = Time.time + textSpeed;
 
                 letterCounter++;
-                typeDelay = Time.time + textSpeed;
             }
         }
 

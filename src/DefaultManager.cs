@@ -162,10 +162,9 @@ public class DefaultManager : MonoBehaviour
                 else {
                     typeDelay = Time.time + textSpeed;
                 }
-                // One raw character per step, each waiting textSpeed, so a 20-character line at
-                // .05 takes about one second, frame timing permitting.
+                // One raw character per step, each waiting textSpeed (a space twice that), so a 20-character
+                // line at .05 takes about one second, frame timing permitting.
                 letterCounter++;
-                typeDelay = Time.time + textSpeed;
 
             }
         }

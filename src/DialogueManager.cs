@@ -104,7 +104,6 @@ public class DialogueManager : MonoBehaviour
                     typeDelay = Time.time + textSpeed;
                 }
                 letterCounter++;
-                typeDelay = Time.time + textSpeed;
 
             }
         }

@@ -188,7 +188,6 @@ public class KnotManager : MonoBehaviour
                 }
             
                 letterCounter++;
-                typeDelay = Time.time + textSpeed;
         }
        
 

@@ -217,7 +217,6 @@ public class NightBuildingManager : MonoBehaviour {
             // Handles one raw character per step and at most one per frame, so at textSpeed 0.05 a
             // 20-character raw sentence takes about a second.
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
 
 

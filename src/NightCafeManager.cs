@@ -222,7 +222,6 @@ public class NightCafeManager : MonoBehaviour
             // at least textSpeed apart.
             letterCounter++;
 
-            typeDelay = Time.time + textSpeed; //set a delay inbetween each letter
         }
 
     }

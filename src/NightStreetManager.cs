@@ -222,7 +222,6 @@ public class NightStreetManager : MonoBehaviour
                 // Each step moves one raw character, so markers also take one step each.
                 letterCounter++;
 
-                typeDelay = Time.time + textSpeed;
             }
         }
 

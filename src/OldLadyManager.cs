@@ -198,9 +198,8 @@ public class OldLadyManager : MonoBehaviour {
                 typeDelay = Time.time + textSpeed;
             }
             
-            // Advances one raw character; the next step waits textSpeed from now.
+            // Advances one raw character.
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
     }
     /// <summary>

@@ -224,9 +224,6 @@ public class OutsideBuildingManager : MonoBehaviour
 				typeDelay = Time.time + (textSpeed);
 			}
 			letterCounter++;
-			// The next character is stepped once Time.time passes this value, textSpeed seconds
-			// from now.
-			typeDelay = Time.time + (textSpeed);
 		}
 	}
 

@@ -213,8 +213,6 @@ public class OutsideBuildingManager1 : MonoBehaviour
 				typeDelay = Time.time + (textSpeed);
 			}
 			letterCounter++;
-			// Schedules the next character textSpeed seconds after this step.
-			typeDelay = Time.time + (textSpeed);
 		}
 	}
 

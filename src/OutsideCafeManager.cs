@@ -178,7 +178,6 @@ public class OutsideCafeManager : MonoBehaviour
                 typeDelay = Time.time + textSpeed;
             }
             letterCounter++;
-           typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -179,7 +179,6 @@ public class OutsideCafeManager1 : MonoBehaviour
                 typeDelay = Time.time + textSpeed;
             }
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

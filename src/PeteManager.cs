@@ -200,8 +200,6 @@ public class PeteManager : MonoBehaviour
                 typeDelay = Time.time + textSpeed;
 
             letterCounter += 1;
-            // Every step, including a space, waits textSpeed seconds from now before the next one.
-            typeDelay = Time.time + textSpeed;
         }
     }
 

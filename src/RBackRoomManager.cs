@@ -215,7 +215,6 @@ public class RBackRoomManager : MonoBehaviour {
                 typeDelay = Time.time + textSpeed;
             }
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -171,7 +171,6 @@ public class RestaurantManager : MonoBehaviour
             // Tag characters are counted as steps too, so a tag such as "[2]" adds three steps to
             // the sentence's timing even though it is not shown.
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
 
         }
     }

@@ -195,8 +195,6 @@ public class SayLine : MonoBehaviour
 				typeDelay = Time.time + (textSpeed);
 			}
 			letterCounter++;
-			// The next step is due textSpeed seconds after this one.
-			typeDelay = Time.time + (textSpeed);
 		}
 	}
 

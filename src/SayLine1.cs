@@ -206,7 +206,6 @@ public class SayLine1 : MonoBehaviour {
                 typeDelay = Time.time + textSpeed;
             }
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
 
     }

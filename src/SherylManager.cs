@@ -153,7 +153,6 @@ public class SherylManager : MonoBehaviour {
                     }
 
                     letterCounter++;
-                    typeDelay = Time.time + textSpeed;
                 }
       }
     }

@@ -198,7 +198,6 @@ public class TheatreManager : MonoBehaviour {
             else { typeDelay = Time.time + textSpeed; }
             // Markers are stepped over like letters, so each also costs one tick of textSpeed.
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -195,7 +195,6 @@ public class TrapRoomManager : MonoBehaviour {
 				typeDelay = Time.time + textSpeed;
 			// Advances one raw character, markup included.
 			letterCounter++;
-			typeDelay = Time.time + textSpeed;
 		}
 	}
 		

@@ -167,7 +167,6 @@ public class clubManager : MonoBehaviour {
                 typeDelay = Time.time + textSpeed;
             }
             letterCounter += 1;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

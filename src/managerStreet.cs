@@ -29,7 +29,7 @@ public class managerStreet: MonoBehaviour
     private string[] textDialogue;
     /// <summary>
     /// Time.time after which the next character is handled; each step sets it textSpeed seconds
-    /// ahead, so with 0.05 about 20 characters a second are walked.
+    /// ahead (twice that after a space), so with 0.05 about 20 characters a second are walked.
     /// </summary>
     private float typeDelay;
     /// <summary>
@@ -228,9 +228,8 @@ public class managerStreet: MonoBehaviour
             {
                 typeDelay = Time.time + textSpeed;
             }
-            // Moves on one raw character; the next step waits until textSpeed seconds from now.
+            // Moves on one raw character.
             letterCounter++;
-            typeDelay = Time.time + textSpeed;
         }
     }
 

@@ -179,9 +179,6 @@ public class puzzleManager : MonoBehaviour
                     typeDelay = Time.time + textSpeed;
                 }
                 letterCounter++;
-                // Overwrites the delay chosen just above, so every character, spaces included,
-                // waits textSpeed.
-                typeDelay = Time.time + textSpeed;
             }
         }
     }
