@@ -33,6 +33,7 @@ public class Bubble : MonoBehaviour
                 if(bubbles[i].transform.position.y>5.3f){
                     Destroy(bubbles[i]);
                     bubbles.Remove(bubbles[i]);
+                    i--;
                 }
             }
         }

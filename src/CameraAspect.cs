@@ -15,7 +15,7 @@ public class CameraAspect : MonoBehaviour
     }
     void setCamera()
     {
-        Camera camera = new Camera();
+        Camera camera = Camera.main;
         Camera[] cameras = FindObjectsOfType<Camera>();
         for (int i= 0; i<cameras.Length; i++)
         {

@@ -90,6 +90,7 @@ public class Inventory : MonoBehaviour
             if (itemName == water[i].name)
             {
                 Destroy(water[i]);
+                saveItems();
                 return;
             }
         }

@@ -12,6 +12,7 @@ public class loadingIcon : MonoBehaviour
         if (objs.Length > 1)
         {
             Destroy(this.gameObject);
+            return;
         }
 
         DontDestroyOnLoad(this);

@@ -145,6 +145,7 @@ public class HelperTests : GameTest
         Host.SetScreen(1920, 1200);
         Camera next = null;
         Host.AddScene("Office", () => { next = World.Camera(); next.depth = -1; });
+        Host.AddScene("Bar", () => next = World.Camera());
         World.Scene("Main Menu");
         Camera cam = World.Camera();
         cam.depth = -1;
@@ -153,6 +154,10 @@ public class HelperTests : GameTest
         Assert.Equal((0f, 0.05f, 1f, 0.9f), Rounded(cam.rect));
         Host.SetScreen(2560, 1080);
         World.Add<LevelManager>("Level Manager").LoadScene("Office");
+        Host.Step();
+        Assert.Equal((0.125f, 0f, 0.75f, 1f), Rounded(next.rect));
+        // A scene whose camera keeps depth 0: the main camera is letterboxed.
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Bar");
         Host.Step();
         Assert.Equal((0.125f, 0f, 0.75f, 1f), Rounded(next.rect));
     }
