@@ -67,12 +67,18 @@ public class ApartmentClam : MonoBehaviour
             }
         else if (Emotion == "Angry"){
             anim.SetBool("ClamAngry",true);
+            anim.SetBool("ClamSad",false);
+            anim.SetBool("ClamSchocked",false);
         }
             else if (Emotion == "Sad"){
+        anim.SetBool("ClamAngry",false);
         anim.SetBool("ClamSad",true);
+        anim.SetBool("ClamSchocked",false);
 
         }
             else if (Emotion == "Schocked"){
+        anim.SetBool("ClamAngry",false);
+        anim.SetBool("ClamSad",false);
         anim.SetBool("ClamSchocked",true);
 
         }
@@ -212,12 +218,18 @@ public class ApartmentClam : MonoBehaviour
                     }
                     else if (Emotion == "Angry"){
                         anim.SetBool("ClamAngry",true);
+                        anim.SetBool("ClamSad",false);
+                        anim.SetBool("ClamSchocked",false);
                     }
                     else if (Emotion == "Sad"){
+                    anim.SetBool("ClamAngry",false);
                     anim.SetBool("ClamSad",true);
+                    anim.SetBool("ClamSchocked",false);
 
                 }
                     else if (Emotion == "Schocked"){
+                    anim.SetBool("ClamAngry",false);
+                    anim.SetBool("ClamSad",false);
                     anim.SetBool("ClamSchocked",true);
 
                 }

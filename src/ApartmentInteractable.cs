@@ -329,11 +329,17 @@ public class ApartmentInteractable : MonoBehaviour
                     break;
                 case "Angry":
                     anim.SetBool("Angry", true);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                     break;
                 case "Sad":
+                    anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                     break;
                 case "Thinking":
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                     break;
             }
@@ -344,6 +350,10 @@ public class ApartmentInteractable : MonoBehaviour
         }
         if (animated && player.interactable != this)
             anim.SetBool("Angry", false);
+        if (animated && player.interactable != this)
+            anim.SetBool("Sad", false);
+        if (animated && player.interactable != this)
+            anim.SetBool("Thinking", false);
         if (animated && player.interactable != this)
             anim.SetBool("Open", false);
     }

@@ -173,8 +173,8 @@ public class BackClam : MonoBehaviour
             tut.GetComponent<Animator>().SetBool("done", true);
         }
 
-        // "Normal" clears all three emotion bools, but the other emotions only set their own, so
-        // two can be true at once until Emotion returns to "Normal".
+        // "Normal" clears all three emotion bools; each other emotion sets its own and clears the
+        // other two, so at most one is true.
         if (Emotion == "Normal")
         {
             anim.SetBool("ClamAngry", false);
@@ -185,15 +185,21 @@ public class BackClam : MonoBehaviour
         else if (Emotion == "Angry")
         {
             anim.SetBool("ClamAngry", true);
+            anim.SetBool("ClamSad", false);
+            anim.SetBool("ClamSchocked", false);
         }
 
         else if (Emotion == "Sad")
         {
+            anim.SetBool("ClamAngry", false);
             anim.SetBool("ClamSad", true);
+            anim.SetBool("ClamSchocked", false);
         }
 
         else if (Emotion == "Schocked")
         {
+            anim.SetBool("ClamAngry", false);
+            anim.SetBool("ClamSad", false);
             anim.SetBool("ClamSchocked", true);
         }
 

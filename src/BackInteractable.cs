@@ -372,13 +372,19 @@ public class BackInteractable : MonoBehaviour
                 else if (dMan.Emotion == "Angry")
                 {
                     anim.SetBool("Angry", true);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
+                    anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -393,6 +399,8 @@ public class BackInteractable : MonoBehaviour
             if (player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
         }
 

@@ -114,9 +114,15 @@ public class BarClam : MonoBehaviour {
             anim.SetBool("ClamSchocked", false);
         } else if (Emotion == "Angry") {
             anim.SetBool("ClamAngry", true);
+            anim.SetBool("ClamSad", false);
+            anim.SetBool("ClamSchocked", false);
         } else if (Emotion == "Sad") {
+            anim.SetBool("ClamAngry", false);
             anim.SetBool("ClamSad", true);
+            anim.SetBool("ClamSchocked", false);
         } else if (Emotion == "Schocked") {
+            anim.SetBool("ClamAngry", false);
+            anim.SetBool("ClamSad", false);
             anim.SetBool("ClamSchocked", true);
         }
 

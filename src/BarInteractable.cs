@@ -350,13 +350,19 @@ public class BarInteractable : MonoBehaviour
                 else if (dMan.Emotion == "Angry")
                 {
                     anim.SetBool("Angry", true);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
+                    anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -368,6 +374,8 @@ public class BarInteractable : MonoBehaviour
             if (player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
 
             if (player.interactable != this)

@@ -345,14 +345,18 @@ public class BarInteractable1 : MonoBehaviour
                 {
                     anim.SetBool("Angry", true);
                     anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
                     anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -364,6 +368,8 @@ public class BarInteractable1 : MonoBehaviour
             if (player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
 
             if (player.interactable != this)

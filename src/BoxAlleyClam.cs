@@ -54,11 +54,17 @@ void Awake() { //The function that will always run when entering this scene
     }
     else if(Emotion == "Angry"){ //Else if the status in this example is Angry, bool is true, and it will trigger Boolean, which will play the Angry animation
       anim.SetBool("ClamAngry", true);
+      anim.SetBool("ClamSad", false);
+      anim.SetBool("ClamSchocked", false);
     }
     else if(Emotion == "Sad"){
+      anim.SetBool("ClamAngry", false);
       anim.SetBool("ClamSad", true);
+      anim.SetBool("ClamSchocked", false);
     }
     else if(Emotion == "Shocked"){
+      anim.SetBool("ClamAngry", false);
+      anim.SetBool("ClamSad", false);
       anim.SetBool("ClamSchocked", true);
     }
 

@@ -360,13 +360,19 @@ public class CafeInteractable : MonoBehaviour
             else if (s.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (s.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (s.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }

@@ -387,15 +387,19 @@ public class ClubEntranceInteractable : MonoBehaviour
                 {
                     anim.SetBool("Angry", true);
                     anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
 
                 }
                 else if (dMan.Emotion == "Sad")
                 {
                     anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -406,6 +410,8 @@ public class ClubEntranceInteractable : MonoBehaviour
             if (animated && player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             if (animated && player.interactable != this)
             {

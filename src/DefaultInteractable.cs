@@ -347,13 +347,19 @@ public class DefaultInteractable : MonoBehaviour
             else if (dMan.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -365,6 +371,10 @@ public class DefaultInteractable : MonoBehaviour
         //When not in dialogue set to normal
         if (animated && player.interactable != this)
             anim.SetBool("Angry", false);
+        if (animated && player.interactable != this)
+            anim.SetBool("Sad", false);
+        if (animated && player.interactable != this)
+            anim.SetBool("Thinking", false);
         if (animated && player.interactable != this)
         anim.SetBool("Open", false);
 

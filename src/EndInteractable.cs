@@ -329,9 +329,15 @@ public class EndInteractable : MonoBehaviour {
                 anim.SetBool("Thinking", false);
             } else if (dMan.Emotion == "Angry") {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             } else if (dMan.Emotion == "Sad") {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             } else if (dMan.Emotion == "Thinking") {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         } else if (animated) {
@@ -339,6 +345,8 @@ public class EndInteractable : MonoBehaviour {
         }
         if (animated && player.interactable != this) {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
         if (animated && player.interactable != this) {
             anim.SetBool("Open", false);

@@ -440,13 +440,19 @@ ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
             else if (dMan.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -458,6 +464,8 @@ ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
         if (animated && player.interactable != this)
         {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
 
         if (animated && player.interactable != this)

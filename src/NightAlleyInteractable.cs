@@ -406,14 +406,18 @@ public class NightAlleyInteractable : MonoBehaviour
                 {
                     anim.SetBool("Angry", true);
                     anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
                     anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -425,6 +429,8 @@ public class NightAlleyInteractable : MonoBehaviour
             if (animated && player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
 
             //close drawer

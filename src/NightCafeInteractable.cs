@@ -311,13 +311,19 @@ public class NightCafeInteractable : MonoBehaviour{
             else if (dMan.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -328,6 +334,8 @@ public class NightCafeInteractable : MonoBehaviour{
         if (animated && player.interactable != this)
         {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
         
 

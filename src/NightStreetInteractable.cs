@@ -405,13 +405,19 @@ public class NightStreetInteractable : MonoBehaviour
                     else if (dMan.Emotion == "Angry")
                     {
                         anim.SetBool("Angry", true);
+                        anim.SetBool("Sad", false);
+                        anim.SetBool("Thinking", false);
                     }
                     else if (dMan.Emotion == "Sad")
                     {
+                        anim.SetBool("Angry", false);
                         anim.SetBool("Sad", true);
+                        anim.SetBool("Thinking", false);
                     }
                     else if (dMan.Emotion == "Thinking")
                     {
+                        anim.SetBool("Angry", false);
+                        anim.SetBool("Sad", false);
                         anim.SetBool("Thinking", true);
                     }
                 }
@@ -423,6 +429,8 @@ public class NightStreetInteractable : MonoBehaviour
                 if (animated && player.interactable != this)
                 {
                     anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
 
                 if (animated && player.interactable != this)

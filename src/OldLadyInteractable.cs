@@ -352,13 +352,19 @@ public class OldLadyInteractable : MonoBehaviour
             else if (dMan.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -370,6 +376,8 @@ public class OldLadyInteractable : MonoBehaviour
         if (animated && player.interactable != this)
         {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
         if (animated && player.interactable != this)
         {

@@ -80,13 +80,19 @@ public class OutsideBuildingClam : MonoBehaviour
             else if(Emotion == "Angry")
             {
                 anim.SetBool("ClamAngry", true);
+                anim.SetBool("ClamSad", false);
+                anim.SetBool("ClamSchocked", false);
             }
             else if(Emotion == "Sad")
             {
+                anim.SetBool("ClamAngry", false);
                 anim.SetBool("ClamSad", true);
+                anim.SetBool("ClamSchocked", false);
             }
             else if(Emotion == "Schocked")
             {
+                anim.SetBool("ClamAngry", false);
+                anim.SetBool("ClamSad", false);
                 anim.SetBool("ClamSchocked", true);
             }
 
@@ -109,13 +115,19 @@ public class OutsideBuildingClam : MonoBehaviour
             else if (Emotion == "Angry")
             {
                 anim.SetBool("ClamAngry", true);
+                anim.SetBool("ClamSad", false);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Sad")
             {
+                anim.SetBool("ClamAngry", false);
                 anim.SetBool("ClamSad", true);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Schocked")
             {
+                anim.SetBool("ClamAngry", false);
+                anim.SetBool("ClamSad", false);
                 anim.SetBool("ClamSchocked", true);
             }
 

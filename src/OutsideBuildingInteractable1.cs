@@ -298,9 +298,15 @@ public class OutsideBuildingInteractable1 : MonoBehaviour {
                 anim.SetBool("Thinking", false);
             } else if (sl.Emotion == "Angry") {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             } else if (sl.Emotion == "Sad") {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             } else if (sl.Emotion == "Thinking") {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -324,9 +330,15 @@ public class OutsideBuildingInteractable1 : MonoBehaviour {
                         anim.SetBool("Thinking", false);
                     } else if (dMan.Emotion == "Angry") {
                         anim.SetBool("Angry", true);
+                        anim.SetBool("Sad", false);
+                        anim.SetBool("Thinking", false);
                     } else if (dMan.Emotion == "Sad") {
+                        anim.SetBool("Angry", false);
                         anim.SetBool("Sad", true);
+                        anim.SetBool("Thinking", false);
                     } else if (dMan.Emotion == "Thinking") {
+                        anim.SetBool("Angry", false);
+                        anim.SetBool("Sad", false);
                         anim.SetBool("Thinking", true);
                     }
                 } else if (animated) {
@@ -335,6 +347,8 @@ public class OutsideBuildingInteractable1 : MonoBehaviour {
 
                 if (animated && player.interactable != this) {
                     anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
 
                 if (animated && player.interactable != this) {

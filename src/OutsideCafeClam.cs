@@ -50,15 +50,21 @@ public class OutsideCafeClam : MonoBehaviour
         if (Emotion == "Angry")
         {
             anim.SetBool("ClamAngry", true);
+            anim.SetBool("ClamSad", false);
+            anim.SetBool("ClamSchocked", false);
         }
 
         if (Emotion == "Sad")
         {
+            anim.SetBool("ClamAngry", false);
             anim.SetBool("ClamSad", true);
+            anim.SetBool("ClamSchocked", false);
         }
 
         if (Emotion == "Schocked")
         {
+            anim.SetBool("ClamAngry", false);
+            anim.SetBool("ClamSad", false);
             anim.SetBool("ClamSchocked", true);
         }
 

@@ -391,13 +391,19 @@ public class OutsideCafeInteractable : MonoBehaviour
 				else if (dMan.Emotion == "Angry")//Angry
 				{
 					anim.SetBool("Angry", true);
+					anim.SetBool("Sad", false);
+					anim.SetBool("Thinking", false);
 				}
 				else if (dMan.Emotion == "Sad")
 				{
+					anim.SetBool("Angry", false);
 					anim.SetBool("Sad", true);
+					anim.SetBool("Thinking", false);
 				}
 				else if (dMan.Emotion == "Thinking")
 				{
+					anim.SetBool("Angry", false);
+					anim.SetBool("Sad", false);
 					anim.SetBool("Thinking", true);
 				}
 			}
@@ -412,6 +418,8 @@ public class OutsideCafeInteractable : MonoBehaviour
 			if (player.interactable != this)
 			{
 				anim.SetBool("Angry", false);
+				anim.SetBool("Sad", false);
+				anim.SetBool("Thinking", false);
 			}
 		}
 

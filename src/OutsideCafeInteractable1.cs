@@ -344,11 +344,17 @@ public class OutsideCafeInteractable1 : MonoBehaviour
 				else if (dMan.Emotion == "Angry") 
 				{
 					anim.SetBool ("Angry", true);
+					anim.SetBool ("Sad", false);
+					anim.SetBool ("Thinking", false);
 				} else if (dMan.Emotion == "Sad") 
 				{
+					anim.SetBool ("Angry", false);
 					anim.SetBool ("Sad", true);
+					anim.SetBool ("Thinking", false);
 				} else if (dMan.Emotion == "Thinking") 
 				{
+					anim.SetBool ("Angry", false);
+					anim.SetBool ("Sad", false);
 					anim.SetBool ("Thinking", true);
 				}
 
@@ -363,6 +369,8 @@ public class OutsideCafeInteractable1 : MonoBehaviour
 			if (player.interactable != this) 
 			{
 				anim.SetBool ("Angry", false);
+				anim.SetBool ("Sad", false);
+				anim.SetBool ("Thinking", false);
 			}
 		}
 		if (animated) 

@@ -378,13 +378,19 @@ public class PeteInteractable : MonoBehaviour {
                 else if (dMan.Emotion == "Angry")
                 {
                     anim.SetBool("Angry", true);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
+                    anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -400,6 +406,8 @@ public class PeteInteractable : MonoBehaviour {
             if (player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
         }
 

@@ -367,13 +367,19 @@ using UnityEngine.UI;
                 else if (dMan.Emotion == "Angry")
                 {
                     anim.SetBool("Angry", true);
+                    anim.SetBool("Sad", false);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Sad")
                 {
+                    anim.SetBool("Angry", false);
                     anim.SetBool("Sad", true);
+                    anim.SetBool("Thinking", false);
                 }
                 else if (dMan.Emotion == "Thinking")
                 {
+                    anim.SetBool("Angry", false);
+                    anim.SetBool("Sad", false);
                     anim.SetBool("Thinking", true);
                 }
             }
@@ -385,6 +391,8 @@ using UnityEngine.UI;
             if (animated && player.interactable != this)
             {
                 anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             
             if (animated && player.interactable != this)

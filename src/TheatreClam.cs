@@ -128,13 +128,19 @@ public class TheatreClam : MonoBehaviour
         else if (Emotion == "Angry")
         {
             anim.SetBool("ClamAngry", true);
+            anim.SetBool("ClamSad", false);
+            anim.SetBool("ClamSchocked", false);
         }
         else if (Emotion == "Sad")
         {
+            anim.SetBool("ClamAngry", false);
             anim.SetBool("ClamSad", true);
+            anim.SetBool("ClamSchocked", false);
         }
         else if (Emotion == "Schocked")
         {
+            anim.SetBool("ClamAngry", false);
+            anim.SetBool("ClamSad", false);
             anim.SetBool("ClamSchocked", true);
         }
        

@@ -371,13 +371,19 @@ public class TheatreInteractable : MonoBehaviour
             else if (dMan.Emotion == "Angry")
             {
                 anim.SetBool("Angry", true);
+                anim.SetBool("Sad", false);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Sad")
             {
+                anim.SetBool("Angry", false);
                 anim.SetBool("Sad", true);
+                anim.SetBool("Thinking", false);
             }
             else if (dMan.Emotion == "Thinking")
             {
+                anim.SetBool("Angry", false);
+                anim.SetBool("Sad", false);
                 anim.SetBool("Thinking", true);
             }
         }
@@ -389,6 +395,8 @@ public class TheatreInteractable : MonoBehaviour
         if (animated == true && player.interactable != this)
         {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
 
         if(animated == true && player.interactable != this)

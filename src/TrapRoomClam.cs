@@ -36,8 +36,8 @@ public class TrapRoomClam : MonoBehaviour
     /// </summary>
     private int direction = 1;
     /// <summary>
-    /// Compared by exact string in Update; only Normal clears the mood flags, the other values only
-    /// set their own.
+    /// Compared by exact string in Update; Normal clears the mood flags, each other value sets its
+    /// own and clears the rest.
     /// </summary>
     public string Emotion = "Normal";
     private Animator anim;
@@ -117,13 +117,19 @@ public class TrapRoomClam : MonoBehaviour
             else if (Emotion == "Angry")
             {
                 anim.SetBool("ClamAngry", true);
+                anim.SetBool("ClamSad", false);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Sad")
             {
+                anim.SetBool("ClamAngry", false);
                 anim.SetBool("ClamSad", true);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Schocked")
             {
+                anim.SetBool("ClamAngry", false);
+                anim.SetBool("ClamSad", false);
                 anim.SetBool("ClamSchocked", true);
             }
             anim.SetBool("Walking", walking);
@@ -170,13 +176,19 @@ public class TrapRoomClam : MonoBehaviour
             else if (Emotion == "Angry")
             {
                 anim.SetBool("ClamAngry", true);
+                anim.SetBool("ClamSad", false);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Sad")
             {
+                anim.SetBool("ClamAngry", false);
                 anim.SetBool("ClamSad", true);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Schocked")
             {
+                anim.SetBool("ClamAngry", false);
+                anim.SetBool("ClamSad", false);
                 anim.SetBool("ClamSchocked", true);
             }
             anim.SetBool("Walking", walking);
@@ -210,13 +222,19 @@ public class TrapRoomClam : MonoBehaviour
             else if (Emotion == "Angry")
             {
                 anim.SetBool("ClamAngry", true);
+                anim.SetBool("ClamSad", false);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Sad")
             {
+                anim.SetBool("ClamAngry", false);
                 anim.SetBool("ClamSad", true);
+                anim.SetBool("ClamSchocked", false);
             }
             else if (Emotion == "Schocked")
             {
+                anim.SetBool("ClamAngry", false);
+                anim.SetBool("ClamSad", false);
                 anim.SetBool("ClamSchocked", true);
             }
             anim.SetBool("Walking", walking);

@@ -446,8 +446,9 @@ public class TrapRoomInteractable : MonoBehaviour
 
 	/// <summary>
 	/// While this animated object is the clam's interactable, the manager's NPCTalking and Emotion
-	/// drive its animator; Normal clears Angry, Sad and Thinking, and the other moods only set
-	/// their own flag. Otherwise Talking, Angry and Open are forced off every frame.
+	/// drive its animator; Normal clears Angry, Sad and Thinking, and each other mood sets its own
+	/// flag and clears the other two. Otherwise Talking, Angry, Sad, Thinking and Open are forced
+	/// off every frame.
 	/// </summary>
 	void Update()
 	{
@@ -465,13 +466,19 @@ public class TrapRoomInteractable : MonoBehaviour
 			else if (dMan.Emotion == "Angry")
 			{
 				anim.SetBool("Angry", true);
+				anim.SetBool("Sad", false);
+				anim.SetBool("Thinking", false);
 			}
 			else if (dMan.Emotion == "Sad")
 			{
+				anim.SetBool("Angry", false);
 				anim.SetBool("Sad", true);
+				anim.SetBool("Thinking", false);
 			}
 			else if (dMan.Emotion == "Thinking")
 			{
+				anim.SetBool("Angry", false);
+				anim.SetBool("Sad", false);
 				anim.SetBool("Thinking", true);
 			}
 		}
@@ -483,6 +490,8 @@ public class TrapRoomInteractable : MonoBehaviour
         if(animated && player.interactable != this)
         {
             anim.SetBool("Angry", false);
+            anim.SetBool("Sad", false);
+            anim.SetBool("Thinking", false);
         }
 
         if(animated && player.interactable != this)

@@ -91,13 +91,19 @@ public class clubClamRecover : MonoBehaviour {
         else if (Emotion == "Angry")
         {
             anim.SetBool("ClamAngry", true);
+            anim.SetBool("ClamSad", false);
+            anim.SetBool("ClamSchocked", false);
         }
         else if (Emotion == "Sad")
         {
+            anim.SetBool("ClamAngry", false);
             anim.SetBool("ClamSad", true);
+            anim.SetBool("ClamSchocked", false);
         }
         else if (Emotion == "Shocked")
         {
+            anim.SetBool("ClamAngry", false);
+            anim.SetBool("ClamSad", false);
             anim.SetBool("ClamSchocked", true);
         }
 
