@@ -387,7 +387,10 @@ public class NightStreetInteractable : MonoBehaviour
         {
             if (player.interactable.target1 == this.gameObject)
             {
-                anim.SetBool("Talking", dMan.NPCTalking);
+                if (animated)
+                {
+                    anim.SetBool("Talking", dMan.NPCTalking);
+                }
                 dMan.NPCPitch = pitch;
 
             }

@@ -319,7 +319,9 @@ public class OutsideBuildingInteractable1 : MonoBehaviour {
             }
 
             if (player.interactable.target1 == gameObject) {
-                anim.SetBool("Talking", dMan.NPCTalking);
+                if (animated) {
+                    anim.SetBool("Talking", dMan.NPCTalking);
+                }
                 dMan.NPCPitch = pitch;
             } else {
                 if (animated && player.interactable == this) {

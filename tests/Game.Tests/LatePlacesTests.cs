@@ -144,6 +144,20 @@ public class LatePlacesTests : GameTest
         Assert.Equal("true", PlayerPrefs.GetString("HaveEnteredDoor"));
     }
 
+    [Fact]
+    public void NightStreetTalksToAnNpcThatHasNoAnimator()
+    {
+        PlayerPrefs.SetFloat("clamX", -5.55f);
+        Stage s = NightStreetScene(out NightStreetInteractable door, World.Tree(World.Node("0", new[] { "=Go away." })), playerX: 0);
+        door.animated = false;
+        Host.Run(0.5f);
+        s.RightClick(door.gameObject);
+        Assert.True(Host.RunUntil(() => s.Line == "Go away.", 3));
+        Host.Run(1);
+        s.Skip();
+        Assert.Null(s.Line);
+    }
+
     [Theory]
     [InlineData("Go to Cafe", -8.2f, "Night Cafe")]
     [InlineData("Go to Apartment", 7.55f, "Night Apartment")]
