@@ -175,6 +175,7 @@ public class ApartmentInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(node.options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

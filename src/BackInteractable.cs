@@ -183,6 +183,7 @@ public class BackInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

@@ -177,6 +177,7 @@ public class BarInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

@@ -168,6 +168,7 @@ public class BarInteractable1 : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

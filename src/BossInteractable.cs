@@ -185,6 +185,7 @@ public class BossInteractable : MonoBehaviour {
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

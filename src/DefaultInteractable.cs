@@ -166,6 +166,7 @@ public class DefaultInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

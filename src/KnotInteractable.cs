@@ -248,6 +248,7 @@ ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

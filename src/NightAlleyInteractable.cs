@@ -199,6 +199,7 @@ public class NightAlleyInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode("" + DialogueID).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode("" + DialogueID).options[0].link);
+                        return;
                     }
                     else
                     {

@@ -145,6 +145,7 @@ public class NightBuildingInteractable : MonoBehaviour {
 					if (d.GetNode (d.GetNode (DialogueID.ToString ()).options [0].link).contents.Length > 0) {
 						Interact (d.GetNode (d.GetNode (DialogueID.ToString ()).options [0].link).contents);
 						DialogueID = Int32.Parse (d.GetNode (DialogueID.ToString ()).options [0].link);
+						return;
 					} else {
 						DialogueID = Int32.Parse (d.GetNode (DialogueID.ToString ()).options [0].link);
 						skipDialogue ();

@@ -188,6 +188,7 @@ public class NightStreetInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     } else
                     {
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);

@@ -173,6 +173,7 @@ public class OldLadyInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode(DialogueID + "").options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID + "").options[0].link);
+                        return;
                     }
                     else
                     {

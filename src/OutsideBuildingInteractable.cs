@@ -148,6 +148,7 @@ public class OutsideBuildingInteractable : MonoBehaviour {
                         Interact(d.GetNode(link).contents);
                         DialogueID = int.Parse(currentNode.options[0].link);
                         currentNode = d.GetNode(DialogueID.ToString());
+                        return;
                     } else {
                         DialogueID = int.Parse(currentNode.options[0].link);
                         skipDialogue();

@@ -213,6 +213,7 @@ public class OutsideCafeInteractable : MonoBehaviour
 					{
 						Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
 						DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+						return;
 					}
 					else
 					{

@@ -174,6 +174,7 @@ using UnityEngine.UI;
                         {
                             Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                             DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                            return;
                         }
                         else
                         {

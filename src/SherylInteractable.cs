@@ -176,6 +176,7 @@ public class SherylInteractable : MonoBehaviour
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
 
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

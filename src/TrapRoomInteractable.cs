@@ -230,6 +230,7 @@ public class TrapRoomInteractable : MonoBehaviour
                         // DialogueID is overwritten; a link that is not an integer string makes
                         // int.Parse throw.
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else
                     {

@@ -176,6 +176,7 @@ public class bossesHallwayInteractable : MonoBehaviour
                         Interact(d.GetNode(d.GetNode(DialogueID + "").options[0].link).contents);
 
                         DialogueID = int.Parse(d.GetNode(DialogueID + "").options[0].link);
+                        return;
                     }
                     else
                     {

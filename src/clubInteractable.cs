@@ -184,6 +184,7 @@ public class clubInteractable : MonoBehaviour
                     if(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents.Length > 0) {
                         Interact(d.GetNode(d.GetNode(DialogueID.ToString()).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);
+                        return;
                     }
                     else {
                         DialogueID = int.Parse(d.GetNode(DialogueID.ToString()).options[0].link);

@@ -178,6 +178,7 @@ public class puzzleInteractable : MonoBehaviour
                     {
                         Interact(d.GetNode(d.GetNode("" + DialogueID).options[0].link).contents);
                         DialogueID = int.Parse(d.GetNode("" + DialogueID).options[0].link);
+                        return;
                     }
                     else
                     {

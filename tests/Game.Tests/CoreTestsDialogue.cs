@@ -126,6 +126,24 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal("A thick file.", s.Line);
     }
 
+    // J8: a lone Link shows its node's line, and that node's rac runs only when its line ends.
+    [Fact]
+    public void ALinkedNodesLineShowsBeforeItsAutomaticJump()
+    {
+        Room();
+        DialogueNode linked = World.Node("1", new[] { "=About that." });
+        linked.nodeActions = new[] { new NodeAction { action = "rac", link = "2" } };
+        DefaultInteractable crab = Npc("Crab", 3, World.Tree(World.Node("0", new[] { "=Hi." }, World.Option("Link", "1")), linked,
+            World.Node("2", new[] { "=See you." })));
+        Host.Step();
+        s.RightClick(crab.gameObject);
+        Assert.True(Host.RunUntil(() => s.Line == "Hi.", 3));
+        s.Skip();
+        Assert.Equal("About that.", s.Line);
+        s.Skip();
+        Assert.Equal("See you.", s.Line);
+    }
+
     // J9
     [Fact]
     public void ALeftClickBelowTheDrawerWalksAlongXWithinTheBounds()
