@@ -230,6 +230,10 @@ public class clubClam1 : MonoBehaviour
             mouse.z = 10;
             if (!walking && dMan.dialogueActive && GameObject.FindGameObjectsWithTag("Button").Length == 0)
             {
+                if (dMan.dText.text == "It should be just up ahead...")
+                {
+                    startDial = true;
+                }
                 if (dMan.skipSentence())
                 {
                 }

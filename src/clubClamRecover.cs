@@ -143,7 +143,7 @@ public class clubClamRecover : MonoBehaviour {
             {
                  GameObject c = Instantiate(car1, new Vector3(17, -.36f, 0), Quaternion.identity);
             }
-            else if (carNum > 3)
+            else if (carNum < 7)
             {
                 GameObject c = Instantiate(car2, new Vector3(17, -.36f, 0), Quaternion.identity);
             }
@@ -232,6 +232,9 @@ public class clubClamRecover : MonoBehaviour {
             Vector3 mousePos = Input.mousePosition;
             mousePos.z = 10f;
             if(!walking && dMan.dialogueActive && GameObject.FindGameObjectsWithTag("Button").Length == 0) {
+                if(dMan.dText.text == "It should be just up ahead...") {
+                    startDial = true;
+                }
                 if(!dMan.skipSentence()) {
                 }
 

@@ -152,9 +152,15 @@ public class ClubPlacesTests : GameTest
             World.Node("69", new[] { "=Go on in." }));
     }
 
+    // The older copies of clubClam (no scene uses them) are built into the same place; clubInteractable and clubManager
+    // still look up a clubClam, kept switched off on the player.
+    System.Type clubClamType = typeof(clubClam);
+
     Stage OutsideClub(params string[] held)
     {
-        var s = Stage.Build("Outside Club", typeof(clubClam), typeof(clubManager), typeof(clubInteractable), -6);
+        var s = Stage.Build("Outside Club", clubClamType, typeof(clubManager), typeof(clubInteractable), -6);
+        if (clubClamType != typeof(clubClam))
+            s.player.AddComponent<clubClam>().enabled = false;
         foreach (string item in held)
             s.inv.Items.Add(World.Item(item, "+" + item + "."));
         var start = (clubInteractable)s.Thing("Start", -3, null, monologue: new[] { "+It should be just up ahead..." });
@@ -254,6 +260,29 @@ public class ClubPlacesTests : GameTest
         Assert.Equal(16.8f, s.player.transform.position.x);
         Assert.Null(s.Line);
         AskBouncer(s, "Go on in.");
+    }
+
+    [Theory]
+    [InlineData(typeof(clubClam1))]
+    [InlineData(typeof(clubClamRecover))]
+    public void OutsideClubOlderCopiesWalkAndTalkOnceTheOpeningLineIsPast(System.Type clam)
+    {
+        clubClamType = clam;
+        var s = OutsideClub();
+        Assert.True(Host.RunUntil(() => s.Line == "It should be just up ahead...", 5));
+        s.Skip();
+        s.Skip(4);
+        Assert.True(Host.RunUntil(() => s.player.transform.position.x == 4, 5));
+        AskBouncer(s, "Evening.");
+    }
+
+    [Fact]
+    public void OutsideClubRecoverCopySendsEveryKindOfCar()
+    {
+        clubClamType = typeof(clubClamRecover);
+        OutsideClub();
+        foreach (GameObject car in cars)
+            Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpriteRenderer>().Any(r => r.name == car.name + "(Clone)"), 200), car.name);
     }
 
     // ---------- S16 Club entrance ----------
