@@ -292,6 +292,16 @@ public class LatePlacesTests2 : GameTest
     }
 
     [Fact]
+    public void EndingDrawerItemIsSaidBetweenTheScriptedTalks()
+    {
+        Stage s = Ending(World.Tree(World.Node("0", new[] { "[1] Are you ready?" })), null, World.Item("Photo", "Good times."));
+        s.Skip();
+        Assert.Null(s.Line);
+        s.RightClick(InDrawer());
+        Assert.Equal("Good times.", s.Line);
+    }
+
+    [Fact]
     public void EndingRemotePartWalksPicksUpTheRemoteAndPushesOnToTheNextTalk()
     {
         GameObject photo = World.Item("Photo", "Good times.");
