@@ -3,8 +3,8 @@
  * dialogueActive, so Update calls typeWriter to step the raw line one character per textSpeed,
  * playing talk sounds and setting speaker flags and bracket moods. After the last character,
  * typeWriter calls stopTalking, which hides the box, clears the flags, resets Emotion and sets the
- * interactable animator's Thinking bool to false. Update also re-anchors the text to target1 every
- * frame, so it follows that object.
+ * interactable animator's Thinking bool to false. Update also re-anchors the text every frame to
+ * the speaker's target (target2 on player lines, target1 otherwise), so it follows that object.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -63,11 +63,11 @@ public class SayLine : MonoBehaviour
         {
             typeWriter();
         }
-		// Whenever target1 is set, this replaces the anchor chosen in SayThisLine with the NPC's
-		// TextPoint every frame, whichever side is speaking.
+		// Whenever target1 is set, this keeps the text at the anchor SayThisLine chose: the
+		// player's TextPoint on player lines, the NPC's otherwise.
 		if(target1 != null)
         {
-            positionText(target1);
+            positionText(player ? target2 : target1);
         }
     }
 

@@ -2,7 +2,8 @@
  * Plays a single spoken line for a BarInteractable: SayThisLine strips markers into dText, picks
  * the speaker and shows the box, then Update calls typeWriter each frame to step the raw line for
  * talk flags, sounds and moods. When the step reaches the end, stopTalking hides the box and sets
- * done, which callers read through isDone. Update also keeps the text over target1 every frame.
+ * done, which callers read through isDone. Update also keeps the text over the speaker every
+ * frame: target2 on player lines, target1 otherwise.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -70,11 +71,11 @@ public class SayLine1 : MonoBehaviour {
             typeWriter();
         }
 
-        // Runs after SayThisLine's own placement, so the text follows target1 each frame, also on
-        // lines where '+' made the player the speaker.
+        // Keeps SayThisLine's placement each frame: the text follows target2 on lines where '+'
+        // made the player the speaker, and target1 otherwise.
         if(target1 != null)
         {
-            positionText(target1);
+            positionText(player ? target2 : target1);
         }
     }
 

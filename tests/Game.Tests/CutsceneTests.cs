@@ -286,6 +286,12 @@ public class CutsceneTests : GameTest
         Call(sayLine, "stopTalking");
         Assert.False(box.activeSelf);
         Assert.Equal("Normal", World.Get(sayLine, "Emotion"));
+        // A player's line stays over the player, though the NPC is the target too.
+        Call(sayLine, "SayThisLine", "+Not today.", other.gameObject, s.player, other);
+        Host.Step(2);
+        Vector3 clam = s.cam.WorldToScreenPoint(s.player.GetComponentInChildren<TextPoint>().transform.position);
+        Assert.Equal((clam.x, clam.y), (text.transform.position.x, text.transform.position.y));
+        Assert.Equal(Color.white, text.color);
     }
 
     static object Call(object target, string method, params object[] args) => target.GetType().GetMethod(method).Invoke(target, args);
