@@ -53,7 +53,8 @@ public class CubicleManager : MonoBehaviour
     {
         if (letterCounter == textDialogue[currentSentence].Length)
         {
-            currentAnimator.SetBool("Talking", false);
+            if (currentAnimator != null)
+                currentAnimator.SetBool("Talking", false);
         }
         else
         {
@@ -62,11 +63,13 @@ public class CubicleManager : MonoBehaviour
                 if (textDialogue[currentSentence][letterCounter] != '.' && textDialogue[currentSentence][letterCounter] != ' '
                      && textDialogue[currentSentence][letterCounter] != '?' && textDialogue[currentSentence][letterCounter] != '*' && textDialogue[currentSentence][letterCounter] != '=' && textDialogue[currentSentence][letterCounter] != '+')
                 {
-                    currentAnimator.SetBool("Talking", true);
+                    if (currentAnimator != null)
+                        currentAnimator.SetBool("Talking", true);
                 }
                 else
                 {
-                    currentAnimator.SetBool("Talking", false);
+                    if (currentAnimator != null)
+                        currentAnimator.SetBool("Talking", false);
                 }
                 if (letterCounter > 0)
                 {
@@ -250,7 +253,8 @@ public class CubicleManager : MonoBehaviour
     {
         dBox.SetActive(false);
         dialogueActive = false;
-        currentAnimator.SetBool("Talking", false);
+        if (currentAnimator != null)
+            currentAnimator.SetBool("Talking", false);
         if (interactable != null)
             interactable.removeButtons();
     }

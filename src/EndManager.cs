@@ -106,24 +106,30 @@ public class EndManager : MonoBehaviour
 
         // The end is measured by the raw length, so tag and bracket characters also take a step
         // each. Once the counter reaches the end it stays there, and each frame only keeps Talking
-        // off.
+        // off. Until a speaker tag has picked an animator, no mouth moves.
         if (letterCounter == textDialogue[currentSentence].Length)
         {
-            currentAnimator.SetBool("Talking", false);
+            if (currentAnimator != null)
+            {
+                currentAnimator.SetBool("Talking", false);
+            }
         }
         else if (typeDelay < Time.time)
         {
 
             // The mouth moves on ordinary characters and stops on pauses and on '*', '=' and '+'.
-            if (textDialogue[currentSentence][letterCounter] != '.' && textDialogue[currentSentence][letterCounter] != ' ' &&
-                textDialogue[currentSentence][letterCounter] != '?' && textDialogue[currentSentence][letterCounter] != '*' &&
-                textDialogue[currentSentence][letterCounter] != '=' && textDialogue[currentSentence][letterCounter] != '+')
+            if (currentAnimator != null)
             {
-                currentAnimator.SetBool("Talking", true);
-            }
-            else
-            {
-                currentAnimator.SetBool("Talking", false);
+                if (textDialogue[currentSentence][letterCounter] != '.' && textDialogue[currentSentence][letterCounter] != ' ' &&
+                    textDialogue[currentSentence][letterCounter] != '?' && textDialogue[currentSentence][letterCounter] != '*' &&
+                    textDialogue[currentSentence][letterCounter] != '=' && textDialogue[currentSentence][letterCounter] != '+')
+                {
+                    currentAnimator.SetBool("Talking", true);
+                }
+                else
+                {
+                    currentAnimator.SetBool("Talking", false);
+                }
             }
 
 
@@ -437,7 +443,10 @@ public class EndManager : MonoBehaviour
         // as they are and does not call continueDialogue or addItem.
         dBox.SetActive(false);
         dialogueActive = false;
-        currentAnimator.SetBool("Talking", false);
+        if (currentAnimator != null)
+        {
+            currentAnimator.SetBool("Talking", false);
+        }
         if (interactable != null)
         {
             interactable.removeButtons();

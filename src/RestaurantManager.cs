@@ -60,7 +60,7 @@ public class RestaurantManager : MonoBehaviour
     private RestaurantClam clamMan;
     /// <summary>
     /// Animator of the speaker picked by the latest speaker tag. It stays null until one of the
-    /// tags 1 to 7 has been read, and typeWriter uses it without a null check.
+    /// tags 1 to 7 has been read, and until then no mouth moves.
     /// </summary>
     private Animator currentAnimator;
     void Awake()
@@ -95,22 +95,28 @@ public class RestaurantManager : MonoBehaviour
         // new sentence or dialogue resets letterCounter.
         if (letterCounter == textDialogue[currentSentence].Length)
         {
-            currentAnimator.SetBool("Talking", false);
+            if (currentAnimator != null)
+            {
+                currentAnimator.SetBool("Talking", false);
+            }
 
         }
         else if (typeDelay < Time.time)
         {
             // Pauses and tag markers close the mouth. Every other character, including '[' and tag
             // codes, opens it.
-            if (textDialogue[currentSentence][letterCounter] != '.' && textDialogue[currentSentence][letterCounter] != ' ' && textDialogue[currentSentence][letterCounter] != '?' && textDialogue[currentSentence][letterCounter] != '*' && textDialogue[currentSentence][letterCounter] != '=' && textDialogue[currentSentence][letterCounter] != '+')
+            if (currentAnimator != null)
             {
+                if (textDialogue[currentSentence][letterCounter] != '.' && textDialogue[currentSentence][letterCounter] != ' ' && textDialogue[currentSentence][letterCounter] != '?' && textDialogue[currentSentence][letterCounter] != '*' && textDialogue[currentSentence][letterCounter] != '=' && textDialogue[currentSentence][letterCounter] != '+')
+                {
 
 
-                currentAnimator.SetBool("Talking", true);
-            }
-            else
-            {
-                currentAnimator.SetBool("Talking", false);
+                    currentAnimator.SetBool("Talking", true);
+                }
+                else
+                {
+                    currentAnimator.SetBool("Talking", false);
+                }
             }
 
             if (letterCounter > 0)
@@ -425,14 +431,17 @@ public class RestaurantManager : MonoBehaviour
         dBox.SetActive(true);
     }
     /// <summary>
-    /// Closes the box without advancing. It needs currentAnimator to be set, and it removes the
-    /// interactable's buttons when one is stored.
+    /// Closes the box without advancing, closes the speaker's mouth if one was picked, and removes
+    /// the interactable's buttons when one is stored.
     /// </summary>
     public void cancelDialogue()
     {
         dBox.SetActive(false);
         dialogueActive = false;
-        currentAnimator.SetBool("Talking", false);
+        if (currentAnimator != null)
+        {
+            currentAnimator.SetBool("Talking", false);
+        }
         if (interactable != null)
         {
             interactable.removeButtons();

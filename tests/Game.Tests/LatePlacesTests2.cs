@@ -291,6 +291,20 @@ public class LatePlacesTests2 : GameTest
         Assert.True(Host.RunUntil(() => s.Line == " Put me down!", 6));
     }
 
+    // The first talk opens with lines that name no speaker: they type out, move on and end.
+    [Fact]
+    public void EndingAnUntaggedFirstLineTypesOutAndTheTalkEnds()
+    {
+        Stage s = Ending(World.Tree(World.Node("0", new[] { " Where am I?", " Anyone?" })));
+        Assert.Equal(" Where am I?", s.Line);
+        Host.Run(1);
+        Assert.True(Host.OneShots(s.man.GetComponent<AudioSource>()) > 0);
+        s.Skip();
+        Assert.Equal(" Anyone?", s.Line);
+        s.Skip();
+        Assert.Null(s.Line);
+    }
+
     [Fact]
     public void EndingDrawerItemIsSaidBetweenTheScriptedTalks()
     {
