@@ -152,8 +152,8 @@ public class ClubEntranceManager : MonoBehaviour
                     else
                     {
                         float randomTalkVolume = Random.Range(1f, 2f);
-                        // NPC sounds center on NPCPitch, which SetDialogues reads from the NPC's
-                        // ClubEntranceInteractable.
+                        // NPC sounds center on NPCPitch, which SetDialogues and SetNextSentence
+                        // read from the NPC's ClubEntranceInteractable.
                         source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
                         source.PlayOneShot(talkNoise, randomTalkVolume);
                     }
@@ -327,8 +327,8 @@ public class ClubEntranceManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Cleans and shows one sentence the same way SetDialogues does, but keeps currentSentence, the
-    /// targets and NPCPitch unchanged.
+    /// Cleans and shows one sentence the same way SetDialogues does, but keeps currentSentence and
+    /// the targets unchanged.
     /// </summary>
     public void SetNextSentence(string dialogue)
     {
@@ -375,6 +375,7 @@ public class ClubEntranceManager : MonoBehaviour
         {
             positionText(target1);
             talking = false;
+            NPCPitch = target1.GetComponent<ClubEntranceInteractable>().pitch;
             dText.color = interactable.textColor;
         }
     }

@@ -49,8 +49,8 @@ public class NightAlleyManager : MonoBehaviour
     GameObject target2;
     
     /// <summary>
-    /// Base pitch for the other character's blips, read once in SetDialogues; SetNextSentence does
-    /// not refresh it.
+    /// Base pitch for the other character's blips, read from target1 by SetDialogues and
+    /// SetNextSentence on each of that character's sentences.
     /// </summary>
     [HideInInspector] public float NPCPitch;
     public string Emotion = "Normal";
@@ -363,6 +363,7 @@ public class NightAlleyManager : MonoBehaviour
             //npc talking
             positionText(target1);
             talking = false;
+            NPCPitch = target1.GetComponent<NightAlleyInteractable>().pitch;
             dText.color = interactable.textColor;
         }
     }

@@ -240,8 +240,8 @@ public class clubManager : MonoBehaviour {
         } else {
             positionText(target1);
             talking = false;
-            // The character's pitch is read only here, from target1's clubInteractable, so it
-            // stays fixed for the whole conversation.
+            // The character's pitch is read from target1's clubInteractable, here and on each of
+            // the character's later sentences.
             NPCPitch = target1.GetComponent<clubInteractable>().pitch;
             dText.color = interactable.textColor;
         }
@@ -289,6 +289,7 @@ public class clubManager : MonoBehaviour {
         } else {
             positionText(target1);
             talking = false;
+            NPCPitch = target1.GetComponent<clubInteractable>().pitch;
             dText.color = interactable.textColor;
         }
 

@@ -285,6 +285,21 @@ public class ClubPlacesTests : GameTest
             Assert.True(Host.RunUntil(() => Object.FindObjectsOfType<SpriteRenderer>().Any(r => r.name == car.name + "(Clone)"), 200), car.name);
     }
 
+    // A talk that the player opens: the bouncer's later line sounds at his own pitch.
+    [Fact]
+    public void OutsideClubTheBouncersLineAfterThePlayersOpeningSoundsAtHisPitch()
+    {
+        var s = OutsideClub();
+        Assert.True(Host.RunUntil(() => s.Line == "It should be just up ahead...", 5));
+        s.Skip();
+        bouncer.pitch = 0.6f;
+        var man = (clubManager)s.man;
+        man.SetDialogues(new[] { "+Evening.", "=Name, please." }, bouncer.gameObject, s.player, bouncer);
+        man.skipSentence();
+        Host.Run(1);
+        Assert.InRange(man.GetComponent<AudioSource>().pitch, 0.57f, 0.63f);
+    }
+
     // ---------- S16 Club entrance ----------
 
     static Stage ClubEntrance(params string[] held)

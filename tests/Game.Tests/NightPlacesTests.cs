@@ -584,6 +584,23 @@ public class NightPlacesTests : GameTest
         Assert.Equal(3.6f, PlayerPrefs.GetFloat("clamX"));
     }
 
+    // A talk that the player opens: the bum's later line sounds at his own pitch, and a line with no marker follows.
+    [Fact]
+    public void NightAlleyTheOtherSpeakersLineAfterThePlayersOpeningSoundsAtItsPitch()
+    {
+        NightAlley(-5);
+        var bum = (NightAlleyInteractable)s.Thing("Bum", -2, "NPC");
+        bum.pitch = 0.6f;
+        Host.Step();
+        var man = (NightAlleyManager)s.man;
+        man.SetDialogues(new[] { "+Evening.", "=Get lost.", "Go on, scram." }, bum.gameObject, s.player, bum);
+        man.skipSentence();
+        Host.Run(1);
+        Assert.InRange(man.GetComponent<AudioSource>().pitch, 0.57f, 0.63f);
+        man.skipSentence();
+        Assert.Equal("Go on, scram.", s.Line);
+    }
+
     [Fact]
     public void NightAlleyAnInventoryChoiceBesideTheOptionsLeadsToItsNode()
     {
