@@ -438,10 +438,13 @@ public class BackManager : MonoBehaviour
                 }
                 else
                 {
-                    // Reports the finish once: letterCounter goes back to 0, so later calls return
-                    // false until the last line has been paced through again while dialogueActive
-                    // stays true.
-                    letterCounter = 0;
+                    // Once the box has closed this reports the finish once: letterCounter goes
+                    // back to 0, so later calls return false. While dialogueActive stays true the
+                    // counter is left, so the last line is not paced through again.
+                    if (!dialogueActive)
+                    {
+                        letterCounter = 0;
+                    }
                     return true;                                            //return true
                 }
             }

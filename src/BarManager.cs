@@ -427,9 +427,13 @@ public class BarManager : MonoBehaviour
             {
                 return false;
             }
-            // Resetting the counter makes typeWriter walk the last sentence again while the
-            // dialogue stays active, so a repeat call returns false until that walk ends.
-            letterCounter = 0;
+            // Once the box has closed, resetting the counter makes a repeat call return false;
+            // while the dialogue stays active the counter is left, so typeWriter does not walk
+            // the last sentence again.
+            if (!dialogueActive)
+            {
+                letterCounter = 0;
+            }
             return true;
         }
         else

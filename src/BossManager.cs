@@ -318,8 +318,12 @@ public class BossManager : MonoBehaviour
                 {
                     return false;
                 }
-                //nollställ counter så meningen skrivs ut från början
-                letterCounter = 0;
+                //nollställ counter först när dialogen är stängd,
+                //så meningen inte skrivs ut igen
+                if (!dialogueActive)
+                {
+                    letterCounter = 0;
+                }
 
                 return true;
             }

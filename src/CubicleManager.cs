@@ -273,7 +273,8 @@ public class CubicleManager : MonoBehaviour
                     }
                     else
                     {
-                        letterCounter = 0;
+                        if (!dialogueActive)
+                            letterCounter = 0;
                         return true;
                     }
                 }

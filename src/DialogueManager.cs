@@ -228,7 +228,9 @@ public class DialogueManager : MonoBehaviour
                 return false;
             }
             else {
-                letterCounter = 0;
+                if (!dialogueActive) {
+                    letterCounter = 0;
+                }
                 return true;
             }
         }

@@ -470,9 +470,12 @@ public class EndManager : MonoBehaviour
                 {
                     return false;
                 }
-                // The reset makes later calls return false until the counter walks to the end
-                // again.
-                letterCounter = 0;
+                // Once the box has closed, the reset makes later calls return false; while it is
+                // open the counter stays at the end.
+                if (!dialogueActive)
+                {
+                    letterCounter = 0;
+                }
 
                 return true;
             }

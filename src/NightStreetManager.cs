@@ -414,7 +414,10 @@ public class NightStreetManager : MonoBehaviour
             }
             else
             {
-                letterCounter = 0;
+                if (!dialogueActive)
+                {
+                    letterCounter = 0;
+                }
                 return true;
             }
         }

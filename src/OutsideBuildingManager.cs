@@ -440,9 +440,12 @@ public class OutsideBuildingManager : MonoBehaviour
 				}
 				else
                 {
-				// Resetting the counter means a repeated call returns false until typeWriter
-				// reaches the end again.
-				letterCounter = 0;
+				// Once the box has closed, resetting the counter means a repeated call returns
+				// false.
+				if (!dialogueActive)
+				{
+					letterCounter = 0;
+				}
 				return true;
                 }
             }

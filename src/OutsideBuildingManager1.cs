@@ -417,9 +417,11 @@ public class OutsideBuildingManager1 : MonoBehaviour
 				}
 				else
                 {
-				// This reset makes a second call return false until typeWriter reaches the end
-				// again.
-				letterCounter = 0;
+				// Once the box has closed, this reset makes a second call return false.
+				if (!dialogueActive)
+				{
+					letterCounter = 0;
+				}
 				return true;
                 }
             }

@@ -468,9 +468,12 @@ public class RestaurantManager : MonoBehaviour
                     }
                     else
                     {
-                        // Resets the counter before returning true, so for a non-empty last
-                        // sentence an immediate second call returns false.
-                        letterCounter = 0;
+                        // Once the box has closed, resets the counter before returning true, so for
+                        // a non-empty last sentence an immediate second call returns false.
+                        if (!dialogueActive)
+                        {
+                            letterCounter = 0;
+                        }
                         return true;
 
 

@@ -354,7 +354,10 @@ public class SherylManager : MonoBehaviour {
                 }
                 else
                 {
-                    letterCounter = 0;
+                    if (!dialogueActive)
+                    {
+                        letterCounter = 0;
+                    }
                     return true;
                 }
             }

@@ -356,7 +356,8 @@ public class TheatreManager : MonoBehaviour {
 
     /// <summary>
     /// True only when the last sentence is fully walked; earlier finished sentences return false.
-    /// On true it resets letterCounter, so an immediate second call returns false.
+    /// On true after the box has closed it resets letterCounter, so an immediate second call
+    /// returns false.
     /// </summary>
     public bool IsSentenceDone(){
 
@@ -367,7 +368,9 @@ public class TheatreManager : MonoBehaviour {
                 return false;
             }
             else {
-                letterCounter = 0;
+                if (!dialogueActive) {
+                    letterCounter = 0;
+                }
                return true; 
             }
         } 

@@ -341,7 +341,10 @@ public class bossesHallwayManager : MonoBehaviour
                     return false;
                 }
 
-                letterCounter = 0;
+                if (!dialogueActive)
+                {
+                    letterCounter = 0;
+                }
 
                 return true;
             }

@@ -317,7 +317,9 @@ public class clubManager : MonoBehaviour {
             if (textDialogue.Length - 1 > currentSentence) {
                 return false;
             } else {
-                letterCounter = 0;
+                if (!dialogueActive) {
+                    letterCounter = 0;
+                }
                 return true;
             }
         } else {

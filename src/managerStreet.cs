@@ -456,9 +456,12 @@ public class managerStreet: MonoBehaviour
             }
             else
             {
-                // The counter is reset before returning true, so a second call for the same
-                // sentence returns false.
-                letterCounter = 0;
+                // Once the box has closed the counter is reset before returning true, so a second
+                // call for the same sentence returns false.
+                if (!dialogueActive)
+                {
+                    letterCounter = 0;
+                }
 
                 return true;
             }
