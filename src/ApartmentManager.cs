@@ -471,13 +471,9 @@ public class ApartmentManager : MonoBehaviour
             }
             else
             {
-                // Once the box has closed, resetting the counter makes a second call return
-                // false; while the dialogue is still active typeWriter does not walk the last
-                // sentence again.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // Resetting the counter means a second call returns false, and typeWriter walks
+                // the last sentence again while the dialogue is still active.
+                letterCounter = 0;
                 return true; // we are at the end of the dialogue
             }
         }

@@ -438,13 +438,10 @@ public class BackManager : MonoBehaviour
                 }
                 else
                 {
-                    // Once the box has closed this reports the finish once: letterCounter goes
-                    // back to 0, so later calls return false. While dialogueActive stays true the
-                    // counter is left, so the last line is not paced through again.
-                    if (!dialogueActive)
-                    {
-                        letterCounter = 0;
-                    }
+                    // Reports the finish once: letterCounter goes back to 0, so later calls return
+                    // false until the last line has been paced through again while dialogueActive
+                    // stays true.
+                    letterCounter = 0;
                     return true;                                            //return true
                 }
             }

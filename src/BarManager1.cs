@@ -436,12 +436,9 @@ public class BarManager1 : MonoBehaviour
             {
                 return false;
             }
-            // Once the box has closed the reset makes the next call false; while the dialogue stays
-            // active the counter is left, so the walk of the last sentence does not restart.
-            if (!dialogueActive)
-            {
-                letterCounter = 0;
-            }
+            // The reset restarts the walk of the last sentence while the dialogue stays active, so
+            // the next call is false until that walk finishes.
+            letterCounter = 0;
             return true;
         }
         else

@@ -408,13 +408,10 @@ public class BoxAlleyManager : MonoBehaviour
                 {
                     return false;
                 }
-                // Once the box has closed this reset makes an immediate second call return false;
-                // while dialogueActive stays true the counter is left, so typeWriter does not step
-                // the sentence again.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // After this reset, an immediate second call returns false, and while
+                // dialogueActive stays true typeWriter starts stepping the sentence again from its
+                // first character.
+                letterCounter = 0;
                 return true;
             }
         }

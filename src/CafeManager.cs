@@ -465,12 +465,9 @@ public class CafeManager : MonoBehaviour {
                     {
                         return false;
                     }
-                    // Once the box has closed, resetting the counter means a second call right
-                    // after sees the line as unfinished and returns false.
-                    if (!dialogueActive)
-                    {
-                        letterCounter = 0;
-                    }
+                    // Resetting the counter means a second call right after sees the line as
+                    // unfinished and returns false.
+                    letterCounter = 0;
                     return true;
                 }
             }

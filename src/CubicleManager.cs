@@ -273,8 +273,7 @@ public class CubicleManager : MonoBehaviour
                     }
                     else
                     {
-                        if (!dialogueActive)
-                            letterCounter = 0;
+                        letterCounter = 0;
                         return true;
                     }
                 }

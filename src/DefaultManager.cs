@@ -309,16 +309,14 @@ public class DefaultManager : MonoBehaviour
 
     public bool IsSentenceDone () {
         // True only once the final line has been fully stepped, for example index 2 of three
-        // lines; earlier finished lines give false. Once the box has closed letterCounter is reset
-        // to 0 here, so a repeated call returns false unless that line is empty.
+        // lines; earlier finished lines give false. letterCounter is reset to 0 here, so a
+        // repeated call returns false unless that line is empty.
         if(textDialogue != null && textDialogue.Length > currentSentence && letterCounter == textDialogue[currentSentence].Length) {
             if (textDialogue.Length - 1 > currentSentence) {
                 return false;
             }
             else {
-                if (!dialogueActive) {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
                 return true;
             }
         }

@@ -228,9 +228,7 @@ public class DialogueManager : MonoBehaviour
                 return false;
             }
             else {
-                if (!dialogueActive) {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
                 return true;
             }
         }

@@ -470,12 +470,9 @@ public class EndManager : MonoBehaviour
                 {
                     return false;
                 }
-                // Once the box has closed, the reset makes later calls return false; while it is
-                // open the counter stays at the end.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // The reset makes later calls return false until the counter walks to the end
+                // again.
+                letterCounter = 0;
 
                 return true;
             }

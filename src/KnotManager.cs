@@ -77,7 +77,7 @@ public class KnotManager : MonoBehaviour
     void typeWriter()
     {
         // Once the whole raw sentence is walked, the speaker flag is cleared and nothing more
-        // happens until skipSentence moves on.
+        // happens until skipSentence or IsSentenceDone resets letterCounter.
         if (letterCounter == textDialogue[currentSentence].Length)
         {
             if(player)
@@ -373,12 +373,9 @@ public class KnotManager : MonoBehaviour
                     }
                     else
                     {
-                        // The counter is reset only once the box has closed, so typeWriter does not
-                        // walk the final sentence again while dialogueActive stays true.
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        // Resetting the counter means typeWriter walks the final sentence again
+                        // while dialogueActive stays true.
+                        letterCounter = 0;
                         
                         return true;
                     }

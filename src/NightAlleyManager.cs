@@ -90,7 +90,7 @@ public class NightAlleyManager : MonoBehaviour
         if(letterCounter == textDialogue[currentSentence].Length)
         {
             // At the raw length the counter stops and the speaker's flag is cleared every frame,
-            // so the sentence waits here until skipSentence acts.
+            // so the sentence waits here until skipSentence or IsSentenceDone acts.
             if(player == true)
             {
                 //stop player animation here
@@ -402,11 +402,8 @@ public class NightAlleyManager : MonoBehaviour
                 }
                 else
                 {
-                    //reset letter counter once the box has closed
-                    if (!dialogueActive)
-                    {
-                        letterCounter = 0;
-                    }
+                    //reset letter counter
+                    letterCounter = 0;
                     // After the counter reset, an immediate second call returns false for a
                     // non-empty sentence.
                     return true;

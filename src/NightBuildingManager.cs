@@ -94,8 +94,8 @@ public class NightBuildingManager : MonoBehaviour {
     }
 
     void typeWriter() {
-        // At the end the speaker stops talking, but letterCounter stays put until a new sentence
-        // resets it.
+        // At the end the speaker stops talking, but letterCounter stays put until IsSentenceDone
+        // or a new sentence resets it.
         if (letterCounter == (textDialogue[currentSentence].Length)) {
             if (player) {
                 talking = false;
@@ -389,12 +389,9 @@ public class NightBuildingManager : MonoBehaviour {
                         return false;
                     }
                     else {
-                        // Once the box has closed, resetting makes the next call false again
-                        // unless the sentence is empty; while it is still active typeWriter does
-                        // not re-walk it.
-                        if (!dialogueActive) {
-                            letterCounter = 0;
-                        }
+                        // Resetting makes the next call false again unless the sentence is empty,
+                        // and typeWriter re-walks it if the box is still active.
+                        letterCounter = 0;
                         return true;
                     }
                 }

@@ -388,8 +388,8 @@ public class NightCafeManager : MonoBehaviour
 
     /// <summary>
     /// Returns true only when the last sentence has been walked to its end, and false for a
-    /// finished earlier sentence. A true result after the box has closed also sets letterCounter
-    /// back to 0, so a second call right after returns false.
+    /// finished earlier sentence. A true result also sets letterCounter back to 0, so a second call
+    /// right after returns false.
     /// </summary>
     public bool IsSentenceDone()//return true if the current sentence is completed, return false if not
     {
@@ -401,10 +401,7 @@ public class NightCafeManager : MonoBehaviour
             }
             else
             {
-                if (!dialogueActive)
-                {
-                    letterCounter = 0; //counter of letters
-                }
+                letterCounter = 0; //counter of letters
                 return true;
             }
         }

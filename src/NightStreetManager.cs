@@ -414,10 +414,7 @@ public class NightStreetManager : MonoBehaviour
             }
             else
             {
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
                 return true;
             }
         }

@@ -358,11 +358,9 @@ public class OldLadyManager : MonoBehaviour {
             }
             else
             {
-                // Once the box has closed, resetting the counter makes later calls return false.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // Resetting the counter makes later calls return false until the walk reaches the
+                // end again.
+                letterCounter = 0;
                 return true;
             }
         }

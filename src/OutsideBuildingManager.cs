@@ -440,12 +440,9 @@ public class OutsideBuildingManager : MonoBehaviour
 				}
 				else
                 {
-				// Once the box has closed, resetting the counter means a repeated call returns
-				// false.
-				if (!dialogueActive)
-				{
-					letterCounter = 0;
-				}
+				// Resetting the counter means a repeated call returns false until typeWriter
+				// reaches the end again.
+				letterCounter = 0;
 				return true;
                 }
             }

@@ -417,11 +417,9 @@ public class OutsideBuildingManager1 : MonoBehaviour
 				}
 				else
                 {
-				// Once the box has closed, this reset makes a second call return false.
-				if (!dialogueActive)
-				{
-					letterCounter = 0;
-				}
+				// This reset makes a second call return false until typeWriter reaches the end
+				// again.
+				letterCounter = 0;
 				return true;
                 }
             }

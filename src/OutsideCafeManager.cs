@@ -345,8 +345,8 @@ public class OutsideCafeManager : MonoBehaviour
 
     /// <summary>
     /// True only once the final sentence is fully paced; earlier finished sentences and a missing
-    /// array give false. On true after the box has closed letterCounter goes back to 0; while
-    /// dialogueActive is still true it is left, so the last sentence is not paced again.
+    /// array give false. On true letterCounter goes back to 0, so while dialogueActive is still
+    /// true typeWriter paces the last sentence again from its start.
     /// </summary>
     public bool IsSentenceDone()
     {
@@ -362,10 +362,7 @@ public class OutsideCafeManager : MonoBehaviour
                     }
                     else
                     {
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        letterCounter = 0;
                         return true;
                     }
                 }

@@ -346,8 +346,8 @@ public class OutsideCafeManager1 : MonoBehaviour
 
     /// <summary>
     /// Gives true only when the final sentence has been fully paced; a finished earlier sentence or
-    /// a null array gives false. Returning true after the box has closed resets letterCounter to 0;
-    /// with dialogueActive still true it is left, so the last sentence is not started over.
+    /// a null array gives false. Returning true resets letterCounter to 0, so with dialogueActive
+    /// still true typeWriter starts the last sentence over.
     /// </summary>
     public bool IsSentenceDone()
     {
@@ -363,10 +363,7 @@ public class OutsideCafeManager1 : MonoBehaviour
                     }
                     else
                     {
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        letterCounter = 0;
                         return true;
                     }
                 }

@@ -343,13 +343,9 @@ public class PeteManager : MonoBehaviour
                 return false;
             else
             {
-                // Once the box has closed, resetting the counter makes this return true once; while
-                // dialogueActive stays set the counter is left, so the final sentence is not walked
-                // again.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // Resetting the counter makes this return true once per pass; while dialogueActive
+                // stays set, typeWriter walks the final sentence again from its start.
+                letterCounter = 0;
                 return true;
             }
         }

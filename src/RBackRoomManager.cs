@@ -84,7 +84,7 @@ public class RBackRoomManager : MonoBehaviour {
     void typeWriter()
     {
         // At the end of the raw line only the current speaker's talk flag is cleared; the counter
-        // stays here until a new line resets it.
+        // stays here until a new line or IsSentenceDone resets it.
         if (letterCounter == textDialogue[currentSentence].Length)
         {
             if (player)
@@ -388,11 +388,9 @@ public class RBackRoomManager : MonoBehaviour {
                     }
                     else
                     {
-                        // Once the box has closed, after this reset the next call returns false.
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        // After this reset the next call returns false until typeWriter reaches
+                        // the end again.
+                        letterCounter = 0;
                         return true;
                     }
                 }

@@ -468,12 +468,9 @@ public class RestaurantManager : MonoBehaviour
                     }
                     else
                     {
-                        // Once the box has closed, resets the counter before returning true, so for
-                        // a non-empty last sentence an immediate second call returns false.
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        // Resets the counter before returning true, so for a non-empty last
+                        // sentence an immediate second call returns false.
+                        letterCounter = 0;
                         return true;
 
 

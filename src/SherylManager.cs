@@ -354,10 +354,7 @@ public class SherylManager : MonoBehaviour {
                 }
                 else
                 {
-                    if (!dialogueActive)
-                    {
-                        letterCounter = 0;
-                    }
+                    letterCounter = 0;
                     return true;
                 }
             }

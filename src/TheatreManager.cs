@@ -356,8 +356,7 @@ public class TheatreManager : MonoBehaviour {
 
     /// <summary>
     /// True only when the last sentence is fully walked; earlier finished sentences return false.
-    /// On true after the box has closed it resets letterCounter, so an immediate second call
-    /// returns false.
+    /// On true it resets letterCounter, so an immediate second call returns false.
     /// </summary>
     public bool IsSentenceDone(){
 
@@ -368,9 +367,7 @@ public class TheatreManager : MonoBehaviour {
                 return false;
             }
             else {
-                if (!dialogueActive) {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
                return true; 
             }
         } 

@@ -335,17 +335,15 @@ public class TrapRoomManager : MonoBehaviour {
 	// For checking if the dialogue stuff is done.
 	public bool IsSentenceDone()
 	{
-		// Returns true only when the last sentence is fully consumed, and then, once
-		// the box has closed, resets letterCounter to 0; it returns false when no
-		// dialogue is loaded or more sentences remain.
+		// Returns true only when the last sentence is fully consumed, and then resets
+		// letterCounter to 0; it returns false when no dialogue is loaded or more sentences
+		// remain.
 		if (textDialogue != null && textDialogue.Length > currentSentence) {
 			if (letterCounter == textDialogue [currentSentence].Length) {
 				if (textDialogue.Length - 1 > currentSentence) {
 					return false;
 				} else {
-					if (!dialogueActive) {
-						letterCounter = 0;
-					}
+					letterCounter = 0;
 					return true;
 				}
 			}

@@ -341,10 +341,7 @@ public class bossesHallwayManager : MonoBehaviour
                     return false;
                 }
 
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
 
                 return true;
             }

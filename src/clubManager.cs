@@ -317,9 +317,7 @@ public class clubManager : MonoBehaviour {
             if (textDialogue.Length - 1 > currentSentence) {
                 return false;
             } else {
-                if (!dialogueActive) {
-                    letterCounter = 0;
-                }
+                letterCounter = 0;
                 return true;
             }
         } else {

@@ -456,12 +456,9 @@ public class managerStreet: MonoBehaviour
             }
             else
             {
-                // Once the box has closed the counter is reset before returning true, so a second
-                // call for the same sentence returns false.
-                if (!dialogueActive)
-                {
-                    letterCounter = 0;
-                }
+                // The counter is reset before returning true, so a second call for the same
+                // sentence returns false.
+                letterCounter = 0;
 
                 return true;
             }

@@ -341,9 +341,9 @@ public class puzzleManager : MonoBehaviour
         
     }
     /// <summary>
-    /// Returns true only when the last sentence has been fully walked, and, once the box has
-    /// closed, resets letterCounter to 0 when it does. A finished sentence that is not the last,
-    /// a missing dialogue and an out-of-range sentence index all return false.
+    /// Returns true only when the last sentence has been fully walked, and resets letterCounter to
+    /// 0 when it does. A finished sentence that is not the last, a missing dialogue and an
+    /// out-of-range sentence index all return false.
     /// </summary>
     public bool IsSentenceDone()
     {
@@ -360,10 +360,7 @@ public class puzzleManager : MonoBehaviour
                     }
                     else
                     {
-                        if (!dialogueActive)
-                        {
-                            letterCounter = 0;
-                        }
+                        letterCounter = 0;
                         return true;
                     }
                 }
