@@ -350,11 +350,11 @@ public class ApartmentInteractable : MonoBehaviour
             anim.SetBool("Talking", false);
         }
         if (animated && player.interactable != this)
+        {
             anim.SetBool("Angry", false);
-        if (animated && player.interactable != this)
             anim.SetBool("Sad", false);
-        if (animated && player.interactable != this)
             anim.SetBool("Thinking", false);
+        }
         if (animated && player.interactable != this)
             anim.SetBool("Open", false);
     }

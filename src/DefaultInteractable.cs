@@ -371,11 +371,11 @@ public class DefaultInteractable : MonoBehaviour
 
         //When not in dialogue set to normal
         if (animated && player.interactable != this)
+        {
             anim.SetBool("Angry", false);
-        if (animated && player.interactable != this)
             anim.SetBool("Sad", false);
-        if (animated && player.interactable != this)
             anim.SetBool("Thinking", false);
+        }
         if (animated && player.interactable != this)
         anim.SetBool("Open", false);
 

@@ -157,7 +157,6 @@ public class OutsideBuildingInteractable1 : MonoBehaviour {
                     if (d.GetNode(link).contents.Length > 0) {
                         Interact(d.GetNode(link).contents);
                         DialogueID = int.Parse(currentNode.options[0].link);
-                        currentNode = d.GetNode(DialogueID.ToString());
                         return;
                     } else {
                         DialogueID = int.Parse(currentNode.options[0].link);
