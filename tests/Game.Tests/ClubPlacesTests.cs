@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The places from the alley to the club: S14 Box Alley, S15 Outside the club, S16 Club entrance.
+// The places from the alley to the club: Box Alley, Outside the club, Club entrance.
 public class ClubPlacesTests : GameTest
 {
     static Dialogue Talk(params string[] lines) => World.Tree(World.Node("0", lines));
@@ -23,7 +23,7 @@ public class ClubPlacesTests : GameTest
         return go;
     }
 
-    // ---------- S14 Box Alley ----------
+    // ---------- Box Alley ----------
 
     BoxAlleyClam alley;
     BoxAlleyInteractable lindsey, gangsters;
@@ -130,7 +130,7 @@ public class ClubPlacesTests : GameTest
         Assert.True(black.GetComponent<SpriteRenderer>().enabled);
     }
 
-    // ---------- S15 Outside the club ----------
+    // ---------- Outside the club ----------
 
     clubInteractable bouncer, goInside;
     AudioClip streetMusic, bouncerMusic;
@@ -300,7 +300,7 @@ public class ClubPlacesTests : GameTest
         Assert.InRange(man.GetComponent<AudioSource>().pitch, 0.57f, 0.63f);
     }
 
-    // ---------- S16 Club entrance ----------
+    // ---------- Club entrance ----------
 
     static Stage ClubEntrance(params string[] held)
     {

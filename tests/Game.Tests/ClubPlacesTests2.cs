@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The club's bar: S17 the bar (BarClam + SayLine1), S18 the gang cutscenes (BarClam1).
+// The club's bar: the bar (BarClam + SayLine1), the gang cutscenes (BarClam1).
 public class ClubPlacesTests2 : GameTest
 {
     static Dialogue Talk(params string[] lines) => World.Tree(World.Node("0", lines));
@@ -14,7 +14,7 @@ public class ClubPlacesTests2 : GameTest
     static T Npc<T>(Stage s, string name, float x, Dialogue tree, string tag = "NPC", string[] monologue = null) where T : Component =>
         (T)World.Set(s.Thing(name, x, tag, tree, monologue), ("animated", true));
 
-    // ---------- S17 Bar ----------
+    // ---------- Bar ----------
 
     const string TasteLine = "If you want a taste, you'll have to get it from someone else. ";
     const string HurryLine = "Alright, well hurry back! I'm getting to some really interesting bits.";
@@ -199,7 +199,7 @@ public class ClubPlacesTests2 : GameTest
         }
     }
 
-    // ---------- S18 Gang cutscenes ----------
+    // ---------- Gang cutscenes ----------
 
     BarInteractable1 gang;
     readonly Dialogue[] gangTalks =

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J1-J6: the main menu, saving, the inventory, the drawer and combining items.
+// The main menu, saving, the inventory, the drawer and combining items.
 public class CoreTests : GameTest
 {
     MenuController menu;
@@ -40,7 +40,6 @@ public class CoreTests : GameTest
 
     static Stage Room() => Stage.Build("Template Room", typeof(DefaultClam), typeof(DefaultManager), typeof(DefaultInteractable));
 
-    // J1
     [Fact]
     public void NewGameWithoutSaveHidesContinueResetsProgressAndLoadsTheOpening()
     {
@@ -64,7 +63,6 @@ public class CoreTests : GameTest
         Assert.Equal("Outside Building", World.ActiveScene);
     }
 
-    // J1
     [Fact]
     public void NewGameWithASaveAsksFirstNoKeepsTheSaveYesStartsAnew()
     {
@@ -90,7 +88,6 @@ public class CoreTests : GameTest
         Assert.Equal("Outside Building", World.ActiveScene);
     }
 
-    // J2
     [Fact]
     public void ContinueShowsWithASaveAndLoadsTheSavedScene()
     {
@@ -108,7 +105,6 @@ public class CoreTests : GameTest
         Assert.Equal("Main Menu", PlayerPrefs.GetString("PrevScene"));
     }
 
-    // J3
     [Fact]
     public void LoadingAPlaceSavesItsNameTheHeldItemsAndStartsTheLoadingIcon()
     {
@@ -130,7 +126,7 @@ public class CoreTests : GameTest
         Assert.Equal("Night Cafe", World.ActiveScene);
     }
 
-    // J3: the cutscenes and menus of the no-save list write only PrevScene.
+    // The cutscenes and menus of the no-save list write only PrevScene.
     [Fact]
     public void LoadingASceneOffTheSaveListKeepsTheSave()
     {
@@ -150,7 +146,6 @@ public class CoreTests : GameTest
         Assert.Equal("1 ", PlayerPrefs.GetString("SavedItems"));
     }
 
-    // J4
     [Fact]
     public void TheInventoryRestoresTheSaveIntoTheDrawerAndStaysOneCopyAcrossScenes()
     {
@@ -177,7 +172,6 @@ public class CoreTests : GameTest
         Assert.Equal(new[] { "Rope", "Hook", "Key" }, Drawer());
     }
 
-    // J4
     [Fact]
     public void DestroyItemTakesTheItemOutOfTheInventoryAndTheDrawer()
     {
@@ -193,7 +187,6 @@ public class CoreTests : GameTest
         Assert.Equal(new[] { "Hook" }, Drawer());
     }
 
-    // J5
     [Fact]
     public void PickingUpAnItemPutsItInTheInventoryAndTheDrawerOnce()
     {
@@ -212,7 +205,6 @@ public class CoreTests : GameTest
         Assert.True(thing == null);
     }
 
-    // J5
     [Fact]
     public void TheDrawerPullsDownAndUpIgnoresFloorClicksWhileDownAndSaysAnItemsMonologue()
     {
@@ -239,7 +231,6 @@ public class CoreTests : GameTest
         Assert.Equal(3f, s.player.transform.position.x, 3);
     }
 
-    // J6
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
@@ -263,7 +254,6 @@ public class CoreTests : GameTest
         Assert.Equal("2 ", PlayerPrefs.GetString("SavedItems"));
     }
 
-    // J6
     [Fact]
     public void AnItemDroppedOnNothingOrOnAnItemWithoutACombinationGoesBack()
     {
@@ -281,7 +271,7 @@ public class CoreTests : GameTest
         Assert.Equal(2, s.inv.Items.Count);
     }
 
-    // J6 in the Night Apartment: the knife on the knot walks the player there and opens its screen (the book's
+    // In the Night Apartment: the knife on the knot walks the player there and opens its screen (the book's
     // "BookKnot" takes the same way, as the Night Apartment's own test shows).
     [Fact]
     public void InTheNightApartmentTheKnifeOnTheKnotOpensItsScreen()

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-// J10-J18: the name label, the alert, the corner menu and its volume, the loading icon, the music, the jellyfish,
+// The name label, the alert, the corner menu and its volume, the loading icon, the music, the jellyfish,
 // the scene jump and the achievements.
 public class CoreTests2 : GameTest
 {
@@ -52,7 +52,7 @@ public class CoreTests2 : GameTest
     // A scene's music cue as the scene file sets it: an unset string field is "" there.
     static StartMusic Cue(AudioClip clip) => World.Set(World.Add<StartMusic>("Music Cue"), ("m", clip), ("state", ""));
 
-    // J10: the Office's interactable and the template's name themselves in a popup under the canvas while the mouse is
+    // The Office's interactable and the template's name themselves in a popup under the canvas while the mouse is
     // over them.
     [Theory]
     [InlineData(typeof(Interactable))]
@@ -72,7 +72,7 @@ public class CoreTests2 : GameTest
         Assert.Empty(GameObject.FindGameObjectsWithTag("Popup"));
     }
 
-    // J10: while choice buttons are shown no label comes up.
+    // While choice buttons are shown no label comes up.
     [Fact]
     public void NoNameLabelWhileChoicesAreShown()
     {
@@ -85,7 +85,7 @@ public class CoreTests2 : GameTest
         Assert.Empty(GameObject.FindGameObjectsWithTag("Popup"));
     }
 
-    // J11: the banner's animator is off until an alert plays it.
+    // The banner's animator is off until an alert plays it.
     [Fact]
     public void AlertPlayShowsTheBanner()
     {
@@ -105,7 +105,7 @@ public class CoreTests2 : GameTest
         Assert.Equal("Key added to inventory.", alert.Text.text);
     }
 
-    // J12: Escape opens and closes the corner menu; its slider sets the volume; Menu asks; NO closes; YES loads the menu,
+    // Escape opens and closes the corner menu; its slider sets the volume; Menu asks; NO closes; YES loads the menu,
     // where the corner menu is hidden and Escape does nothing.
     [Fact]
     public void CornerMenuOpensSetsVolumeAndGoesToTheMainMenu()
@@ -148,7 +148,7 @@ public class CoreTests2 : GameTest
         Assert.False(o.menu.GetComponent<Animator>().GetBool("active"));
     }
 
-    // J12: Quit goes through the level manager to Application.Quit.
+    // Quit goes through the level manager to Application.Quit.
     [Fact]
     public void CornerMenuQuitQuits()
     {
@@ -160,7 +160,7 @@ public class CoreTests2 : GameTest
         Assert.True(Host.QuitRequested);
     }
 
-    // J13: the main menu's slider sets the volume, the saved volume and the corner menu's slider.
+    // The main menu's slider sets the volume, the saved volume and the corner menu's slider.
     [Fact]
     public void MenuSliderSetsTheVolumeAndTheCornerMenusSlider()
     {
@@ -180,7 +180,7 @@ public class CoreTests2 : GameTest
         Assert.Equal(0.4f, o.menu.volSlider.value);
     }
 
-    // J14: a saving load shows the icon for 3 s; the next scene's copy goes; popups left on the kept canvas are cleared.
+    // A saving load shows the icon for 3 s; the next scene's copy goes; popups left on the kept canvas are cleared.
     [Fact]
     public void LoadingIconShowsForThreeSecondsAndOneCopyStays()
     {
@@ -208,7 +208,7 @@ public class CoreTests2 : GameTest
         Assert.False(o.icon.activeSelf);
     }
 
-    // J15: one manager is kept; a cue for the clip already on lets it play on; a new clip starts; the menu's music
+    // One manager is kept; a cue for the clip already on lets it play on; a new clip starts; the menu's music
     // doesn't loop.
     [Fact]
     public void OneMusicManagerIsKeptAndEachSceneCuesItsClip()
@@ -238,7 +238,7 @@ public class CoreTests2 : GameTest
         Assert.True(aud.time < 0.1f);
     }
 
-    // J15: with the corner menu about, a new clip comes in at its slider's volume.
+    // With the corner menu about, a new clip comes in at its slider's volume.
     [Fact]
     public void MusicCueTakesTheCornerMenusVolume()
     {
@@ -251,7 +251,7 @@ public class CoreTests2 : GameTest
         Assert.Equal(0.3f, music.GetComponent<AudioSource>().volume);
     }
 
-    // J15: each fade moves the volume at its rate, stops at its end and lets the volume be.
+    // Each fade moves the volume at its rate, stops at its end and lets the volume be.
     [Theory]
     [InlineData("fadeIn", 0f, 0.5f, 3f)]
     [InlineData("fadeInSlow", 0f, 0.05f, 21f)]
@@ -273,7 +273,7 @@ public class CoreTests2 : GameTest
         Assert.Equal(0.7f, aud.volume);
     }
 
-    // J15: a scene's LowPassOn puts the filter on the kept music, and the next scene's takes it off.
+    // A scene's LowPassOn puts the filter on the kept music, and the next scene's takes it off.
     [Fact]
     public void LowPassOnAddsAndRemovesTheFilter()
     {
@@ -288,7 +288,7 @@ public class CoreTests2 : GameTest
         Assert.True(music.GetComponent<AudioLowPassFilter>() == null);
     }
 
-    // J15: AudioPlay switches its source on and plays it.
+    // AudioPlay switches its source on and plays it.
     [Fact]
     public void AudioPlayPlaysItsSource()
     {
@@ -302,7 +302,7 @@ public class CoreTests2 : GameTest
         Assert.True(a.enabled && a.isPlaying);
     }
 
-    // J16: ten clicks on the jellyfish unlock medal_11 and play its song; then the menu music comes back.
+    // Ten clicks on the jellyfish unlock medal_11 and play its song; then the menu music comes back.
     [Fact]
     public void TenJellyfishClicksPlayTheSongAndUnlockTheMedal()
     {
@@ -325,7 +325,7 @@ public class CoreTests2 : GameTest
         Assert.True(aud.isPlaying && aud.clip == menu);
     }
 
-    // J17: a known scene name loads; an unknown one empties the field and says so.
+    // A known scene name loads; an unknown one empties the field and says so.
     [Fact]
     public void SceneJumpLoadsAKnownSceneAndRejectsAnUnknownOne()
     {
@@ -349,7 +349,7 @@ public class CoreTests2 : GameTest
         Assert.Equal("Bar", World.ActiveScene);
     }
 
-    // J18: a scene's getMedal reaches Steam; without Steam nothing is asked.
+    // A scene's getMedal reaches Steam; without Steam nothing is asked.
     [Fact]
     public void GetMedalUnlocksItsIdWhereSteamIs()
     {

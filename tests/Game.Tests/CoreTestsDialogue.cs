@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J7-J9 in the template room (DefaultClam + DefaultManager + DefaultInteractable): the dialogue box, the dialogue
+// In the template room (DefaultClam + DefaultManager + DefaultInteractable): the dialogue box, the dialogue
 // tree, walking and looking.
 public class CoreTestsDialogue : GameTest
 {
@@ -30,7 +30,6 @@ public class CoreTestsDialogue : GameTest
 
     static Vector2 Flat(Transform t) => new Vector2(t.position.x, t.position.y);
 
-    // J7
     [Fact]
     public void ALineShowsStrippedAtItsSpeakerInItsColourWhileTheTypewriterTalksAndSetsMoods()
     {
@@ -61,7 +60,6 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal(new[] { "Ask", "Bye" }, Labels());
     }
 
-    // J8
     [Fact]
     public void ATreeOffersItsOptionsFollowsLinksGreysRemovedOnesInTheirNodeAndOffersHeldItems()
     {
@@ -102,7 +100,7 @@ public class CoreTestsDialogue : GameTest
         Assert.Empty(World.Shown(s.content));
     }
 
-    // J8: a node's one choice takes a free button, not the slot of the held item's choice before it.
+    // A node's one choice takes a free button, not the slot of the held item's choice before it.
     [Fact]
     public void ANodesOneChoiceShowsBesideAHeldItemsChoiceAndEachLeadsToItsOwnNode()
     {
@@ -126,7 +124,7 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal("A thick file.", s.Line);
     }
 
-    // J8: a lone Link shows its node's line, and that node's rac runs only when its line ends.
+    // A lone Link shows its node's line, and that node's rac runs only when its line ends.
     [Fact]
     public void ALinkedNodesLineShowsBeforeItsAutomaticJump()
     {
@@ -144,7 +142,6 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal("See you.", s.Line);
     }
 
-    // J9
     [Fact]
     public void ALeftClickBelowTheDrawerWalksAlongXWithinTheBounds()
     {
@@ -164,7 +161,6 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal(-5.59f, s.player.transform.position.x, 3);
     }
 
-    // J9
     [Fact]
     public void ARightClickOnAThingWalksThereAndSaysItsMonologueLineByLine()
     {
@@ -185,7 +181,6 @@ public class CoreTestsDialogue : GameTest
         Assert.Equal(4f, s.player.transform.position.x);
     }
 
-    // J9
     [Fact]
     public void ARightClickOnAnNpcWalksThereAndStartsItsTreeWhileItsAnimatorFollows()
     {

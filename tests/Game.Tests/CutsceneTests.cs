@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J19-J26: the cutscenes, their text cards and timers, the barks and the showdown mixer.
+// The cutscenes, their text cards and timers, the barks and the showdown mixer.
 public class CutsceneTests : GameTest
 {
 

@@ -33,7 +33,7 @@ public class DayPlacesTests : GameTest
         return go;
     }
 
-    // ---------------------------------------------------------------- S1 Apartment
+    // ---------------------------------------------------------------- Apartment
 
     ApartmentInteractable door, phone, leave;
     GameObject knocking, doorSprite, opening, ring, screen;
@@ -142,7 +142,7 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => World.ActiveScene == "Outside Apartment Building", 10));
     }
 
-    // ---------------------------------------------------------------- S2 Office
+    // ---------------------------------------------------------------- Office
 
     CubicleScript cub;
     Component plant, pete, deskPhone, exit;
@@ -252,7 +252,7 @@ public class DayPlacesTests : GameTest
         Assert.False(remember.activeSelf);
     }
 
-    // ---------------------------------------------------------------- S3 Last cubicle
+    // ---------------------------------------------------------------- Last cubicle
 
     GameObject[] shots;
 
@@ -339,7 +339,7 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => s.Line == " Lunch? What do you want?", 6));
     }
 
-    // ---------------------------------------------------------------- S4 Sheryl's office
+    // ---------------------------------------------------------------- Sheryl's office
 
     SherylScreen sheryl;
     Component sherylNpc, bossDoor;
@@ -444,7 +444,7 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => s.Line == "Try the stool.", 4));
     }
 
-    // ---------------------------------------------------------------- S5 Bosses Hallway
+    // ---------------------------------------------------------------- Bosses Hallway
 
     Component bobby, toOffice;
 
@@ -504,7 +504,7 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => World.ActiveScene == "Bosses Office", 5));
     }
 
-    // ---------------------------------------------------------------- S6 Bosses Office
+    // ---------------------------------------------------------------- Bosses Office
 
     [Fact]
     public void BossesOfficeTalkStartsByItselfAndWalkingOutFadesToTheCutscene()
@@ -538,7 +538,7 @@ public class DayPlacesTests : GameTest
         Assert.True(Host.RunUntil(() => World.ActiveScene == "FullCutscene", 5));
     }
 
-    // ---------------------------------------------------------------- S7 Pete
+    // ---------------------------------------------------------------- Pete
 
     GameObject[] parts;
     Component peteNpc;

@@ -4,13 +4,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J27 the cameras and J28 the small behaviours: one short test a script.
+// The cameras and the small behaviours: one short test a script.
 public class HelperTests : GameTest
 {
     static float X(Component c) => c.transform.position.x;
     static bool Near(float a, float b) => System.Math.Abs(a - b) < 0.001f;
 
-    // J27 Cameras
+    // Cameras
 
     [Fact]
     public void CameraScriptKeepsTheCameraOverThePlayer()
@@ -195,7 +195,7 @@ public class HelperTests : GameTest
         Assert.Equal(5, cam.orthographicSize);
     }
 
-    // J28 Small behaviours
+    // Small behaviours
 
     [Fact]
     public void LayerScriptSetsDepthAndScaleFromHeightAndFlipsByDirection()

@@ -2,13 +2,13 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// S25-S28: the lock, the night street, the knot shop and the night apartment.
+// The lock, the night street, the knot shop and the night apartment.
 public class LatePlacesTests : GameTest
 {
 
     static bool InState(Component c, string state) => c.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);
 
-    // ---- S25 Lock puzzle ----
+    // ---- Lock puzzle ----
 
     Handle LockPuzzle(out Wheel[] wheels)
     {
@@ -99,7 +99,7 @@ public class LatePlacesTests : GameTest
         Assert.Empty(SteamScript.Unlocked);
     }
 
-    // ---- S26 Night street ----
+    // ---- Night street ----
 
     Stage NightStreetScene(out NightStreetInteractable door, Dialogue doorTree, Dialogue passwordTree = null, float playerX = -4)
     {
@@ -189,7 +189,7 @@ public class LatePlacesTests : GameTest
         Assert.Equal(2f, PlayerPrefs.GetFloat("clamX"));
     }
 
-    // ---- S27 Knot shop ----
+    // ---- Knot shop ----
 
     Stage KnotShop(Dialogue keeperTree, out KnotInteractable keeper, Dialogue d1 = null, Dialogue d2 = null, Dialogue d3 = null, params GameObject[] held)
     {
@@ -288,7 +288,7 @@ public class LatePlacesTests : GameTest
         Assert.Equal(3.68f, PlayerPrefs.GetFloat("clamX"));
     }
 
-    // ---- S28 Night apartment ----
+    // ---- Night apartment ----
 
     NightBuildingClam building;
     NightBuildingInteractable cop;

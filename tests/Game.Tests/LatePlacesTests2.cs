@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// S29-S32: the restaurant, the trap room, the ending and the puzzle board.
+// The restaurant, the trap room, the ending and the puzzle board.
 public class LatePlacesTests2 : GameTest
 {
 
@@ -17,7 +17,7 @@ public class LatePlacesTests2 : GameTest
 
     static GameObject InDrawer() => GameObject.FindGameObjectsWithTag("ITEM IN DRAWER").Single();
 
-    // ---- S29 Restaurant ----
+    // ---- Restaurant ----
 
     GameObject[] shots, bosses;
     Animator[] voices;
@@ -109,7 +109,7 @@ public class LatePlacesTests2 : GameTest
         Assert.Equal("A key to somewhere.", s.Line);
     }
 
-    // ---- S30 Trap room ----
+    // ---- Trap room ----
 
     TrapRoomClam trap;
     Animator youDied;
@@ -202,7 +202,7 @@ public class LatePlacesTests2 : GameTest
         Assert.Equal("LET US TRY THAT AGAIN.", s.Line);
     }
 
-    // ---- S31 Ending ----
+    // ---- Ending ----
 
     GameObject[] endShots;
     Animator[] anims;
@@ -378,7 +378,7 @@ public class LatePlacesTests2 : GameTest
         Assert.True(Host.RunUntil(() => World.ActiveScene == "LastCubicle", 2));
     }
 
-    // ---- S32 Puzzle board ----
+    // ---- Puzzle board ----
 
     static readonly string[] answers = { "Patrov", "Vinnie", "Sheamus", "Loud Mouth", "Anemoneasy", "Beefy Reef", "Mama Bass", "Golden Boy",
         "ICY", "Dicey", "Spicy", "Pricey", "Dinner", "Evening", "Morning", "Lunch" };

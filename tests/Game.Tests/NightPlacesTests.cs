@@ -2,8 +2,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The places of the club's back rooms and of the night: S19 Backroom, S20 Theatre, S21 Real backroom, S22 Night cafe,
-// S23 Middle of the game, S24 Night alley.
+// The places of the club's back rooms and of the night: Backroom, Theatre, Real backroom, Night cafe,
+// Middle of the game, Night alley.
 public class NightPlacesTests : GameTest
 {
     Stage s;
@@ -17,7 +17,7 @@ public class NightPlacesTests : GameTest
         s.Skip();
     }
 
-    // ---------- S19 Backroom ----------
+    // ---------- Backroom ----------
 
     BackClam back;
     BackInteractable door;
@@ -163,7 +163,7 @@ public class NightPlacesTests : GameTest
         Assert.True(goBack != null);
     }
 
-    // ---------- S20 Theatre ----------
+    // ---------- Theatre ----------
 
     TheatreInteractable crowd;
     GameObject matches;
@@ -246,7 +246,7 @@ public class NightPlacesTests : GameTest
         Assert.Equal(Color.white, s.text.color);
     }
 
-    // ---------- S21 Real backroom ----------
+    // ---------- Real backroom ----------
 
     GameObject cabinet, desk, sign, black;
 
@@ -319,7 +319,7 @@ public class NightPlacesTests : GameTest
         Assert.Null(s.Line);
     }
 
-    // ---------- S22 Night cafe ----------
+    // ---------- Night cafe ----------
 
     NightCafeInteractable billy;
     GameObject hook, storyCard, breakIn;
@@ -412,7 +412,7 @@ public class NightPlacesTests : GameTest
         Assert.Equal("BreakInCutscene1", World.ActiveScene);
     }
 
-    // ---------- S23 Middle of the game ----------
+    // ---------- Middle of the game ----------
 
     GameObject lady, secondLady, middle1, middle2, arm, findTheFish, fish, blackCard;
 
@@ -514,7 +514,7 @@ public class NightPlacesTests : GameTest
         Until("Told you so.");
     }
 
-    // ---------- S24 Night alley ----------
+    // ---------- Night alley ----------
 
     GameObject plans, alleyDesk, fireEscape, toCafe;
     GameObject[] alleyLoot;

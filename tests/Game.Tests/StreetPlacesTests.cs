@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The street places: the vendors (S8), outside the building at evening (S9), outside the cafe before (S10) and after
-// (S11), the cafe (S12), Main Street (S13) and the template room (S33).
+// The street places: the vendors, outside the building at evening, outside the cafe before and after,
+// the cafe, Main Street and the template room.
 public class StreetPlacesTests : GameTest
 {
     Stage s;
@@ -28,7 +28,7 @@ public class StreetPlacesTests : GameTest
 
     Vector3 Over(GameObject speaker) => s.cam.WorldToScreenPoint(speaker.GetComponentInChildren<TextPoint>().transform.position);
 
-    // ---- S8 Vendors outside the apartment ----
+    // ---- Vendors outside the apartment ----
 
     OutsideBuildingClam1 vendors;
     OutsideBuildingInteractable1 red, green;
@@ -176,7 +176,7 @@ public class StreetPlacesTests : GameTest
         Assert.Contains(GameObject.FindObjectsOfType<SpriteRenderer>(), r => r.name.StartsWith("Car ") && r.transform.position.x == 17);
     }
 
-    // ---- S9 Outside the building at evening ----
+    // ---- Outside the building at evening ----
 
     OutsideBuildingClam Evening()
     {
@@ -240,7 +240,7 @@ public class StreetPlacesTests : GameTest
         Assert.Equal(x, s.player.transform.position.x);
     }
 
-    // ---- S10 Outside the cafe, before ----
+    // ---- Outside the cafe, before ----
 
     // The walk to the first monologue can't be turned aside, nor the monologue left before its end.
     [Fact]
@@ -265,7 +265,7 @@ public class StreetPlacesTests : GameTest
         Assert.Equal("Outside Cafe", PlayerPrefs.GetString("PrevScene"));
     }
 
-    // ---- S11 Outside the cafe, after ----
+    // ---- Outside the cafe, after ----
 
     OutsideCafeInteractable1 jelly;
 
@@ -326,7 +326,7 @@ public class StreetPlacesTests : GameTest
         Until(() => World.ActiveScene == "Box Alley");
     }
 
-    // ---- S12 Cafe ----
+    // ---- Cafe ----
 
     CafeInteractable pete, dex;
 
@@ -397,7 +397,7 @@ public class StreetPlacesTests : GameTest
         Assert.Empty(World.Shown(s.content));
     }
 
-    // ---- S13 Main Street ----
+    // ---- Main Street ----
 
     [Fact]
     public void MainStreetTheDuckTalksGivesTheCardAndVanishesThenOnToTheClub()
@@ -466,7 +466,7 @@ public class StreetPlacesTests : GameTest
         Until(() => World.ActiveScene == "Outside Club", 12);
     }
 
-    // ---- S33 Template room ----
+    // ---- Template room ----
 
     [Fact]
     public void TemplateRoomWalkLookTalkAndPickUp()
