@@ -7,12 +7,12 @@ public class IntroController : MonoBehaviour {
     private int id;
 
     private bool back = true;
-    private float timer2;
-    private int bla;
+    private float dotTimer;
+    private int dotsAdded;
     public AudioClip m;
     // Use this for initialization
     void Start () {
-        timer2 = Time.time + .5f;
+        dotTimer = Time.time + .5f;
         FindObjectOfType<MusicManager>().GetComponent<AudioSource>().Stop();
 
         FindObjectOfType<MusicManager>().GetComponent<AudioSource>().clip = m;
@@ -21,20 +21,20 @@ public class IntroController : MonoBehaviour {
 
     void add()
     {
-        bla++;
-        if(bla < 7)
+        dotsAdded++;
+        if(dotsAdded < 7)
         {
-            timer2 = Time.time + .5f;
+            dotTimer = Time.time + .5f;
         }
         else
         {
-            timer2 = Time.time + .05f;
+            dotTimer = Time.time + .05f;
 
         }
     }
     // Update is called once per frame
     void Update () {
-        if(Time.time > timer2)
+        if(Time.time > dotTimer)
         {
             Screens[2].GetComponent<UnityEngine.UI.Text>().text = Screens[2].GetComponent<UnityEngine.UI.Text>().text + ".";
             add();

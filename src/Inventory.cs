@@ -18,8 +18,8 @@ public class Inventory : MonoBehaviour
             initiateItems();
         }
 
-        GameObject [] gm = GameObject.FindGameObjectsWithTag("Inventory");
-        if (gm.Length > 1)
+        GameObject [] inventories = GameObject.FindGameObjectsWithTag("Inventory");
+        if (inventories.Length > 1)
         {
             Destroy(gameObject);
         }
@@ -83,13 +83,13 @@ public class Inventory : MonoBehaviour
 
         }
 
-        GameObject [] water = GameObject.FindGameObjectsWithTag("ITEM IN DRAWER");
+        GameObject [] drawerItems = GameObject.FindGameObjectsWithTag("ITEM IN DRAWER");
 
-        for (int i = 0; i < water.Length; i++)
+        for (int i = 0; i < drawerItems.Length; i++)
         {
-            if (itemName == water[i].name)
+            if (itemName == drawerItems[i].name)
             {
-                Destroy(water[i]);
+                Destroy(drawerItems[i]);
                 saveItems();
                 return;
             }

@@ -23,16 +23,16 @@ public class ItemScript : MonoBehaviour
     {
         GetComponent<BoxCollider2D>().enabled = false;
 
-        GameObject[] g = GameObject.FindGameObjectsWithTag("ITEM IN DRAWER");
-        for (int i = 0; i < g.Length; i++)
+        GameObject[] drawerItems = GameObject.FindGameObjectsWithTag("ITEM IN DRAWER");
+        for (int i = 0; i < drawerItems.Length; i++)
         {
-            if (g[i].gameObject == gameObject)
+            if (drawerItems[i].gameObject == gameObject)
             {
-                    g[i].GetComponent<SpriteRenderer>().sortingOrder = 2001;
+                    drawerItems[i].GetComponent<SpriteRenderer>().sortingOrder = 2001;
             }
             else
             {
-                    g[i].GetComponent<SpriteRenderer>().sortingOrder = 2000;
+                    drawerItems[i].GetComponent<SpriteRenderer>().sortingOrder = 2000;
             }
         }
 
@@ -62,10 +62,10 @@ public class ItemScript : MonoBehaviour
 
     public void removeAllPopups()
     {
-        GameObject[] g = GameObject.FindGameObjectsWithTag("Popup");
-        for (int i = 0; i < g.Length; i++)
+        GameObject[] popups = GameObject.FindGameObjectsWithTag("Popup");
+        for (int i = 0; i < popups.Length; i++)
         {
-            Destroy(g[i]);
+            Destroy(popups[i]);
         }
     }
 

@@ -11,7 +11,7 @@ public class ZoomIn : MonoBehaviour {
 	public float speed = 0.05f;
 	public float minSize = 4.5f;
 	public bool zoom;
-	private Vector3 inter = new Vector3 (0, 0, 0);
+	private Vector3 npcPos = new Vector3 (0, 0, 0);
 	public bool moving;
 	public GameObject clam;
 	private Vector3 curPos;
@@ -28,7 +28,7 @@ public class ZoomIn : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		// Halfway point between the clicked NPC and clam, with z fixed at -10.
-		midPoint = new Vector3 (((inter.x - clam.transform.position.x) / 2) + clam.transform.position.x, ((inter.y - clam.transform.position.y) / 2) + clam.transform.position.y, -10);
+		midPoint = new Vector3 (((npcPos.x - clam.transform.position.x) / 2) + clam.transform.position.x, ((npcPos.y - clam.transform.position.y) / 2) + clam.transform.position.y, -10);
 
 		if (zoom && !moving) {
 			// Each frame closes a tenth of the remaining gap; from 5 toward 4.5 the size goes
@@ -69,7 +69,7 @@ public class ZoomIn : MonoBehaviour {
 				zoom = true;
 				moving = true;
 				countdown = 3;
-				inter = h.collider.gameObject.transform.position;
+				npcPos = h.collider.gameObject.transform.position;
 			}
 		}
 

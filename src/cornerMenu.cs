@@ -7,7 +7,7 @@ public class cornerMenu : MonoBehaviour
     Animator anim;
     public Slider volSlider;
     public GameObject[] children;
-    GameObject[] g, h;
+    GameObject[] examineObjects, npcObjects;
     public GameObject popup;
 
     private void Start()
@@ -71,10 +71,10 @@ public class cornerMenu : MonoBehaviour
     {
         volSlider.gameObject.SetActive(true);
         anim.SetBool("active", true);
-        g = GameObject.FindGameObjectsWithTag("EXAMINE");
-        h = GameObject.FindGameObjectsWithTag("NPC");
-        disableCollider(g, false);
-        disableCollider(h, false);
+        examineObjects = GameObject.FindGameObjectsWithTag("EXAMINE");
+        npcObjects = GameObject.FindGameObjectsWithTag("NPC");
+        disableCollider(examineObjects, false);
+        disableCollider(npcObjects, false);
 
     }
 
@@ -82,10 +82,10 @@ public class cornerMenu : MonoBehaviour
     {
         volSlider.gameObject.SetActive(false);
         anim.SetBool("active", false);
-        g = GameObject.FindGameObjectsWithTag("EXAMINE");
-        h = GameObject.FindGameObjectsWithTag("NPC");
-        disableCollider(g, true);
-        disableCollider(h, true);
+        examineObjects = GameObject.FindGameObjectsWithTag("EXAMINE");
+        npcObjects = GameObject.FindGameObjectsWithTag("NPC");
+        disableCollider(examineObjects, true);
+        disableCollider(npcObjects, true);
     }
 
     public void goToMenu()
