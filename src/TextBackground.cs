@@ -19,10 +19,10 @@ public class TextBackground : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         TextGenerator textGen = new TextGenerator();
-        TextGenerationSettings generationSettings = textObj.GetGenerationSettings(((Graphic)textObj).rectTransform.rect.size);
+        TextGenerationSettings generationSettings = textObj.GetGenerationSettings(textObj.rectTransform.rect.size);
         float width = textGen.GetPreferredWidth(textObj.text, generationSettings);
         float height = textGen.GetPreferredHeight(textObj.text, generationSettings);
-        rect.position = ((Transform)((Graphic)textObj).rectTransform).position;
+        rect.position = textObj.rectTransform.position;
         rect.localScale = new Vector3(1 * Mathf.Clamp((width/xRef),0,xClamp), 1 * (height / yRef), 1);
     }
 }

@@ -64,7 +64,7 @@ public class ZoomIn : MonoBehaviour {
 
 
 		if (Input.GetMouseButtonDown (1)) {
-			RaycastHit2D h = Physics2D.Raycast((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero);
+			RaycastHit2D h = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition),Vector2.zero);
 			if (h.collider != null && h.collider.gameObject.tag == "NPC") {
 				zoom = true;
 				moving = true;
