@@ -48,8 +48,7 @@ public class Inventory : MonoBehaviour
         
         if (PlayerPrefs.GetString("SavedItems") != "")
         {
-            string s = PlayerPrefs.GetString("SavedItems");
-            string[] items = s.Split(' ');
+            string[] items = PlayerPrefs.GetString("SavedItems").Split(' ');
             for (int i = 0; i < items.Length; i++)
             {
                 if (items[i] == "")

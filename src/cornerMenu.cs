@@ -104,8 +104,7 @@ public class cornerMenu : MonoBehaviour
     {
         mExit();
         popup.SetActive(false);
-        LevelManager level = FindObjectOfType<LevelManager>();
-        level.LoadScene("Main Menu");
+        FindObjectOfType<LevelManager>().LoadScene("Main Menu");
     }
     public void volumeLow()
     {
@@ -125,7 +124,6 @@ public class cornerMenu : MonoBehaviour
 
     public void quitGame()
     {
-        LevelManager level = FindObjectOfType<LevelManager>();
-        level.RequestQuit();
+        FindObjectOfType<LevelManager>().RequestQuit();
     }
 }
