@@ -161,18 +161,18 @@ public class BarManager : MonoBehaviour
                 {
                     if (player)
                     {
-                        // pitch goes to PlayOneShot as the volume scale (1 to 2), while
+                        // vol goes to PlayOneShot as the volume scale (1 to 2), while
                         // source.pitch carries the small random tonal spread.
-                        float pitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = 1 + Random.Range(-funkiness, funkiness); ;
-                        source.PlayOneShot(talkNoise, pitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                     else
                     {
-                        float pitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         // Same spread as the player's, but centred on NPCPitch.
                         source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, pitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
 
                 }

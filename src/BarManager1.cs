@@ -161,17 +161,17 @@ public class BarManager1 : MonoBehaviour
                 {
                     if (player)
                     {
-                        // The value named pitch is PlayOneShot's volume scale (1 to 2); the tone
+                        // The value named vol is PlayOneShot's volume scale (1 to 2); the tone
                         // comes from source.pitch, which is 1 ± funkiness for the player.
-                        float pitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = 1 + Random.Range(-funkiness, funkiness); ;
-                        source.PlayOneShot(talkNoise, pitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                     else
                     {
-                        float pitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, pitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
             }

@@ -76,9 +76,9 @@ public class CubicleManager : MonoBehaviour
                     if (textDialogue[currentSentence][letterCounter - 1] == ' ' ||
                         ((textDialogue[currentSentence][letterCounter - 1] == '=' || textDialogue[currentSentence][letterCounter - 1] == '+') && textDialogue[currentSentence][letterCounter] != '.'))
                     {
-                        float randomPitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = currentPitch + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, randomPitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
                 if (player)//talking

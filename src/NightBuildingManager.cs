@@ -137,14 +137,14 @@ public class NightBuildingManager : MonoBehaviour {
                     textDialogue[currentSentence][letterCounter-1] == '+') &&
                     textDialogue[currentSentence][letterCounter] != '.') {
                     if (player) {
-                        float temp = UnityEngine.Random.Range(1.0f, 2.0f);
+                        float vol = UnityEngine.Random.Range(1.0f, 2.0f);
                         source.pitch = 1.0f + UnityEngine.Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, temp);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                     else {
-                        float temp = UnityEngine.Random.Range(1.0f, 2.0f);
+                        float vol = UnityEngine.Random.Range(1.0f, 2.0f);
                         source.pitch = NPCPitch + UnityEngine.Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, temp);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
             }

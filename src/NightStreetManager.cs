@@ -144,15 +144,15 @@ public class NightStreetManager : MonoBehaviour
                             // The random value from 1 to 2 is passed as PlayOneShot's volume
                             // scale, and the source pitch carries the speaker's base pitch plus
                             // the random offset.
-                            float voicePitch = Random.Range(1f, 2f);
+                            float vol = Random.Range(1f, 2f);
                             source.pitch = 1 + Random.Range(-funkiness, funkiness);
-                            source.PlayOneShot(talkNoise, voicePitch);
+                            source.PlayOneShot(talkNoise, vol);
 
                         }else
                         {
-                            float voicePitch = Random.Range(1f, 2f);
+                            float vol = Random.Range(1f, 2f);
                             source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-                            source.PlayOneShot(talkNoise, voicePitch);
+                            source.PlayOneShot(talkNoise, vol);
 
                         }
                     }
