@@ -229,47 +229,47 @@ public class EndManager : MonoBehaviour
             // Speaker tags share colours and pitches across animators; for example '1', '4', '5'
             // and '6' all use colors[0] and pitches[0] with different animators.
             case '1':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[0];
                 break;
             case '2':
-                ((Graphic)dText).color = colors[1];
+                dText.color = colors[1];
                 currentPitch = pitches[1];
                 currentAnimator = animators[1];
                 break;
             case '3':
-                ((Graphic)dText).color = colors[2];
+                dText.color = colors[2];
                 currentPitch = pitches[2];
                 currentAnimator = animators[2];
                 break;
             case '4':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[3];
                 break;
             case '5':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[4];
                 break;
             case '6':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[5];
                 break;
             case '7':
-                ((Graphic)dText).color = colors[1];
+                dText.color = colors[1];
                 currentPitch = pitches[1];
                 currentAnimator = animators[6];
                 break;
             case '8':
-                ((Graphic)dText).color = colors[2];
+                dText.color = colors[2];
                 currentPitch = pitches[2];
                 currentAnimator = animators[7];
                 break;
             case '9':
-                ((Graphic)dText).color = colors[3];
+                dText.color = colors[3];
                 currentPitch = pitches[3];
                 currentAnimator = animators[8];
                 break;
@@ -295,37 +295,37 @@ public class EndManager : MonoBehaviour
                 animators[3].SetBool("Shocked", !animators[3].GetBool("Shocked"));
                 break;
             case 'p':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[9];
                 break;
             case 'u':
-                ((Graphic)dText).color = colors[2];
+                dText.color = colors[2];
                 currentPitch = pitches[2];
                 currentAnimator = animators[10];
                 break;
             case '+':
-                ((Graphic)dText).color = colors[0];
+                dText.color = colors[0];
                 currentPitch = pitches[0];
                 currentAnimator = animators[13];
                 break;
             case '-':
-                ((Graphic)dText).color = colors[2];
+                dText.color = colors[2];
                 currentPitch = pitches[2];
                 currentAnimator = animators[12];
                 break;
             case '=':
-                ((Graphic)dText).color = colors[3];
+                dText.color = colors[3];
                 currentPitch = pitches[3];
                 currentAnimator = animators[11];
                 break;
             case 'm':
-                ((Graphic)dText).color = colors[5];
+                dText.color = colors[5];
                 currentPitch = pitches[0];
                 currentAnimator = animators[14];
                 break;
             case 'n':
-                ((Graphic)dText).color = colors[4];
+                dText.color = colors[4];
                 currentPitch = pitches[4];
                 currentAnimator = animators[15];
                 break;
@@ -333,7 +333,7 @@ public class EndManager : MonoBehaviour
                 animators[16].SetBool("Typing", !animators[16].GetBool("Typing"));
                 break;
             case 'c':
-                ((Graphic)dText).color = colors[2];
+                dText.color = colors[2];
                 currentPitch = pitches[2];
                 currentAnimator = animators[17];
                 break;
