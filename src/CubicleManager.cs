@@ -153,9 +153,9 @@ public class CubicleManager : MonoBehaviour
         }
     }
 
-    public void checkChar(char i)
+    public void checkChar(char code)
     {
-        switch (i)
+        switch (code)
         {
             case 'x':
                 Shots[0].SetActive(true);

@@ -214,9 +214,9 @@ public class EndManager : MonoBehaviour
     /// Runs while a sentence is parsed, not as its letters are stepped. If a sentence holds several
     /// speaker tags, the last one decides the colour, pitch and animator for all of it.
     /// </summary>
-    public void checkChar(char i)
+    public void checkChar(char code)
     {
-        switch (i)
+        switch (code)
         {
             case 'x':
                 Shots[0].SetActive(true);
