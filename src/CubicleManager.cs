@@ -76,9 +76,9 @@ public class CubicleManager : MonoBehaviour
                     if (textDialogue[currentSentence][letterCounter - 1] == ' ' ||
                         ((textDialogue[currentSentence][letterCounter - 1] == '=' || textDialogue[currentSentence][letterCounter - 1] == '+') && textDialogue[currentSentence][letterCounter] != '.'))
                     {
-                        float randomPitch = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = currentPitch + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, randomPitch);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
                 if (player)//talking
@@ -153,9 +153,9 @@ public class CubicleManager : MonoBehaviour
         }
     }
 
-    public void checkChar(char i)
+    public void checkChar(char code)
     {
-        switch (i)
+        switch (code)
         {
             case 'x':
                 Shots[0].SetActive(true);
