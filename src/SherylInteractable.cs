@@ -81,7 +81,7 @@ public class SherylInteractable : MonoBehaviour
             Vector3 mousePos = Input.mousePosition;
             mousePos.z = 10;
 
-            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity) as GameObject;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
 
             p.GetComponent<Text>().text = "" + gameObject.name;

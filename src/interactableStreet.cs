@@ -59,7 +59,7 @@ public class interactableStreet : MonoBehaviour {
         {
             Vector3 tmp = Input.mousePosition;
             tmp.z = 10f;
-            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(tmp)), Quaternion.identity) as GameObject;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(tmp)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = "" + gameObject.name;
         }
