@@ -262,15 +262,15 @@ public class OutsideCafeInteractable1 : MonoBehaviour
 			};
 
 			o.GetComponent<Button>().onClick.AddListener(action);
-			int k = 0;
+			int numOfButtons = 0;
 			for (int i1 = 0; i1 < scrollObject.GetComponent<ScrollObjectScript> ().Buttons.Count; i1++) {
 				if (scrollObject.GetComponent<ScrollObjectScript> ().Buttons [i1].activeSelf) 
 				{
-					k++;
+					numOfButtons++;
 				}
 			}
-			scrollObject.GetComponent<RectTransform> ().sizeDelta = new Vector2 (scrollObject.GetComponent<RectTransform> ().rect.width, k *
-			(GameObject.FindGameObjectsWithTag ("Button") [k - 1].GetComponent<RectTransform> ().rect.height * 2));
+			scrollObject.GetComponent<RectTransform> ().sizeDelta = new Vector2 (scrollObject.GetComponent<RectTransform> ().rect.width, numOfButtons *
+			(GameObject.FindGameObjectsWithTag ("Button") [numOfButtons - 1].GetComponent<RectTransform> ().rect.height * 2));
 		}
 	}
 

@@ -271,16 +271,16 @@ using UnityEngine.UI;
                 b.GetComponent<Button>().onClick.AddListener(action);
                 
                 //Make scroll thing bigger based on how many buttons there are
-                int j = 0;
+                int numOfButtons = 0;
                 for (int k = 0; k < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; k++)
                 {
                     if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[k].activeSelf)
-                        j++;
+                        numOfButtons++;
                 }
                 
                 scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(
                     scrollObject.GetComponent<RectTransform>().rect.width
-                    , j * (GameObject.FindGameObjectsWithTag("Button")[j-1].GetComponent<RectTransform>().rect.height*2));
+                    , numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons-1].GetComponent<RectTransform>().rect.height*2));
             }
         }
 

@@ -258,15 +258,15 @@ public class RestaurantInteractable : MonoBehaviour
             btnObj.GetComponent<Button>().onClick.RemoveAllListeners();
             btnObj.GetComponent<Button>().onClick.AddListener(delegate { onButtonClicked(id, i); });
 
-            int count1 = 0;
+            int numOfButtons = 0;
             for(int j = 0; j<scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                 {
-                    count1++;
+                    numOfButtons++;
                 }
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, count1 * (GameObject.FindGameObjectsWithTag("Button")[count1-1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons-1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
     void onButtonClicked(string id, int i)

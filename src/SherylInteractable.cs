@@ -275,15 +275,15 @@ public class SherylInteractable : MonoBehaviour
             };
             spawnButton.GetComponent<Button>().onClick.AddListener(action);
 
-            int y = 0;
+            int numOfButtons = 0;
             for (int i2 = 0; i2 < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; i2++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[i2].activeSelf)
                 {
-                    y++;
+                    numOfButtons++;
                 }
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, y * (GameObject.FindGameObjectsWithTag("Button")[y - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 

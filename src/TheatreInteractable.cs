@@ -285,17 +285,17 @@ public class TheatreInteractable : MonoBehaviour
             UnityEngine.Events.UnityAction act = () => { onButtonClicked(id, i); };
             b.GetComponent<Button>().onClick.AddListener(act);
 
-            int a1 = 0;
+            int numOfButtons = 0;
             for (int x = 0; x < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; x++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[x].activeSelf)
                 {
-                    a1++;
+                    numOfButtons++;
                 }
             }
 
             scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, 
-                a1 * (GameObject.FindGameObjectsWithTag("Button")[a1 - 1].GetComponent<RectTransform>().rect.height * 2));
+                numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 

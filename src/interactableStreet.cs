@@ -269,14 +269,14 @@ public class interactableStreet : MonoBehaviour {
             };
             temp.GetComponent<Button>().onClick.AddListener(action);
 
-            int allButtons = 0;
+            int numOfButtons = 0;
             for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
-                    allButtons++;
+                    numOfButtons++;
             }
 
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, allButtons * (GameObject.FindGameObjectsWithTag("Button")[allButtons - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 

@@ -272,15 +272,15 @@ public class puzzleInteractable : MonoBehaviour
 
             randomButton.GetComponent<Button>().onClick.AddListener(action);
 
-            int x = 0;
+            int numOfButtons = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                 {
-                    x++;
+                    numOfButtons++;
                 }
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, x * (GameObject.FindGameObjectsWithTag("Button")[x - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
 
     }
