@@ -283,14 +283,14 @@ public class PeteInteractable : MonoBehaviour {
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject t1;
-            t1 = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            t1.GetComponent<Image>().color = new Color(0, 0, 0, a);    
-            t1.SetActive(true);
+            GameObject button;
+            button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);    
+            button.SetActive(true);
 
-            t1.GetComponentInChildren<Text>().text = "" + t;
-            t1.GetComponent<Button>().onClick.RemoveAllListeners();
-            t1.GetComponent<Button>().onClick.AddListener(() => onButtonClicked(id, i));
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
+            button.GetComponent<Button>().onClick.AddListener(() => onButtonClicked(id, i));
 
             int count = 0;
             for(int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++ )

@@ -258,16 +258,16 @@ public class interactableStreet : MonoBehaviour {
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0.0f, 1);
-            GameObject temp = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            temp.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            temp.SetActive(true);
-            temp.GetComponentInChildren<Text>().text = "" + t;
-            temp.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityAction action = delegate
             {
                 onButtonClicked(id, i);
             };
-            temp.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
             int numOfButtons = 0;
             for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)

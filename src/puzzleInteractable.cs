@@ -260,17 +260,17 @@ public class puzzleInteractable : MonoBehaviour
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject randomButton = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            randomButton.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            randomButton.SetActive(true);
-            randomButton.GetComponentInChildren<Text>().text = "" + t;
-            randomButton.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
 
             UnityEngine.Events.UnityAction action;
 
             action = () => { onButtonClicked(id, i); };
 
-            randomButton.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
             int numOfButtons = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
