@@ -310,10 +310,10 @@ public class SherylInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> butts = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < butts.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
-                butts[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }

@@ -321,10 +321,10 @@ public class TheatreInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> bg = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < bg.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
-                bg[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }

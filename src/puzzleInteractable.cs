@@ -307,11 +307,11 @@ public class puzzleInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> temp = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < temp.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
 
-                temp[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }
