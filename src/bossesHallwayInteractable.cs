@@ -201,11 +201,11 @@ public class bossesHallwayInteractable : MonoBehaviour
             {
                 if (FindObjectOfType<CubicleScript>())
                 {
-                    CubicleScript enter = FindObjectOfType<CubicleScript>();
+                    CubicleScript cub = FindObjectOfType<CubicleScript>();
 
-                    if (enter.inCall == true)
+                    if (cub.inCall == true)
                     {
-                        enter.resetPhone();
+                        cub.resetPhone();
                     }
                 }
 
