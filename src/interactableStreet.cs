@@ -123,9 +123,9 @@ public class interactableStreet : MonoBehaviour {
                 int index = 0;
                 while (index < d.GetNode(DialogueID.ToString()).inventoryOptions.Count)
                 {
-                    for (int p = 0; p < inventory.Items.Count; p++)
+                    for (int j = 0; j < inventory.Items.Count; j++)
                     {
-                        if (inventory.Items[p].name == d.GetNode(DialogueID.ToString()).inventoryOptions[index].itemName)
+                        if (inventory.Items[j].name == d.GetNode(DialogueID.ToString()).inventoryOptions[index].itemName)
                         {
                             createButton(d.GetNode(DialogueID.ToString()).inventoryOptions[index].link, d.GetNode(DialogueID.ToString()).inventoryOptions[index].inGameName, d.GetNode(DialogueID.ToString()).options.Length + index, index, 0.9f);
                         }
@@ -137,33 +137,33 @@ public class interactableStreet : MonoBehaviour {
             
 			if (d.GetNode(DialogueID.ToString()).options.Length > 1)
 			{
-                int z = 0;
-                while (z < d.GetNode(DialogueID.ToString()).options.Length)
+                int i = 0;
+                while (i < d.GetNode(DialogueID.ToString()).options.Length)
                 {
-                    if (checkBlacklist(z) == true)
+                    if (checkBlacklist(i) == true)
                     {
-                        for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
                         {
-                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                             {
-                                createButton(d.GetNode(DialogueID.ToString()).options[z].link, d.GetNode(DialogueID.ToString()).options[z].text[0], z, p, 0.9f);
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, j, 0.9f);
                                 break;
                             }
                         }
                     }
                     else
                     {
-                        for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
                         {
-                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                             {
-                                createButton(d.GetNode(DialogueID.ToString()).options[z].link, d.GetNode(DialogueID.ToString()).options[z].text[0], z, p, 0.7f);
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, j, 0.7f);
                                 break;
                             }
                         }
                     }
 
-                    z++;
+                    i++;
                 }
 			}
 			else if(d.GetNode(DialogueID.ToString()).options.Length == 1)
@@ -185,18 +185,18 @@ public class interactableStreet : MonoBehaviour {
 				}
                 else
                 {
-                    int z = 0;
-                    while (z < d.GetNode(DialogueID.ToString()).options.Length)
+                    int i = 0;
+                    while (i < d.GetNode(DialogueID.ToString()).options.Length)
                     {
-                        for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
+                        for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
                         {
-                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
+                            if (!scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                             {
-                                createButton(d.GetNode(DialogueID.ToString()).options[z].link, d.GetNode(DialogueID.ToString()).options[z].text[0], z, p, 0.9f);
+                                createButton(d.GetNode(DialogueID.ToString()).options[i].link, d.GetNode(DialogueID.ToString()).options[i].text[0], i, j, 0.9f);
                                 break;
                             }
                         }
-                        z++;
+                        i++;
                     }
                 }
 			}
@@ -230,19 +230,19 @@ public class interactableStreet : MonoBehaviour {
         if (blacklist.Count == 0)
             return true;
 
-        for (int p = 0; p < blacklist.Count; p++)
+        for (int j = 0; j < blacklist.Count; j++)
         {
-            if (p % 2 != 0)
+            if (j % 2 != 0)
             {
-                if (blacklist[p] == DialogueID && blacklist[p - 1] == i)
+                if (blacklist[j] == DialogueID && blacklist[j - 1] == i)
                 {
                     return false;
                 }
             }
 
-            if (p % 2 == 0)
+            if (j % 2 == 0)
             {
-                if (blacklist[p] == i && blacklist[p + 1] == DialogueID)
+                if (blacklist[j] == i && blacklist[j + 1] == DialogueID)
                 {
                     return false;
                 }
@@ -270,9 +270,9 @@ public class interactableStreet : MonoBehaviour {
             button.GetComponent<Button>().onClick.AddListener(action);
 
             int numOfButtons = 0;
-            for (int p = 0; p < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; p++)
+            for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
-                if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[p].activeSelf)
+                if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                     numOfButtons++;
             }
 
@@ -302,9 +302,9 @@ public class interactableStreet : MonoBehaviour {
         if (scrollObject != null)
         {
             List<GameObject> allButtons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int p = 0; p < allButtons.Count; p++)
+            for (int i = 0; i < allButtons.Count; i++)
             {
-                allButtons[p].SetActive(false);
+                allButtons[i].SetActive(false);
             }
         }
     }
