@@ -297,8 +297,7 @@ public class OutsideCafeInteractable : MonoBehaviour
 			buttonTemp.GetComponent<Image>().color = new Color(0, 0, 0, a);
 			buttonTemp.SetActive(true);
 
-			Text txt = buttonTemp.GetComponentInChildren<Text>();
-			txt.text = "" + t;
+			buttonTemp.GetComponentInChildren<Text>().text = "" + t;
 
 			//grab the button's script
 			Button tempButton = buttonTemp.GetComponent<Button>();
