@@ -293,14 +293,14 @@ public class OutsideCafeInteractable : MonoBehaviour
 			scrollPanel.GetComponent<Image>().enabled = true;
 			scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
 
-			GameObject buttonTemp = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-			buttonTemp.GetComponent<Image>().color = new Color(0, 0, 0, a);
-			buttonTemp.SetActive(true);
+			GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+			button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+			button.SetActive(true);
 
-			buttonTemp.GetComponentInChildren<Text>().text = "" + t;
+			button.GetComponentInChildren<Text>().text = "" + t;
 
 			//grab the button's script
-			Button tempButton = buttonTemp.GetComponent<Button>();
+			Button tempButton = button.GetComponent<Button>();
 			tempButton.onClick.RemoveAllListeners();
 
 			//and give it an onClick method
