@@ -81,7 +81,7 @@ public class SherylInteractable : MonoBehaviour
             Vector3 mousePos = Input.mousePosition;
             mousePos.z = 10;
 
-            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity) as GameObject;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
 
             p.GetComponent<Text>().text = "" + gameObject.name;
@@ -275,15 +275,15 @@ public class SherylInteractable : MonoBehaviour
             };
             spawnButton.GetComponent<Button>().onClick.AddListener(action);
 
-            int y = 0;
+            int numOfButtons = 0;
             for (int i2 = 0; i2 < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; i2++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[i2].activeSelf)
                 {
-                    y++;
+                    numOfButtons++;
                 }
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, y * (GameObject.FindGameObjectsWithTag("Button")[y - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 
@@ -310,10 +310,10 @@ public class SherylInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> butts = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < butts.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
-                butts[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }

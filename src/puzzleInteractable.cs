@@ -260,27 +260,27 @@ public class puzzleInteractable : MonoBehaviour
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject randomButton = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            randomButton.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            randomButton.SetActive(true);
-            randomButton.GetComponentInChildren<Text>().text = "" + t;
-            randomButton.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
 
             UnityEngine.Events.UnityAction action;
 
             action = () => { onButtonClicked(id, i); };
 
-            randomButton.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
-            int x = 0;
+            int numOfButtons = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf)
                 {
-                    x++;
+                    numOfButtons++;
                 }
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, x * (GameObject.FindGameObjectsWithTag("Button")[x - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
 
     }
@@ -307,11 +307,11 @@ public class puzzleInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> temp = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < temp.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
 
-                temp[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }
