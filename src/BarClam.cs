@@ -278,7 +278,7 @@ public class BarClam : MonoBehaviour {
             }
         }
         if (Input.GetMouseButtonDown(1) && interactable == null) {
-            RaycastHit2D hit = Physics2D.Raycast((Vector2)Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+            RaycastHit2D hit = Physics2D.Raycast(Camera.main.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
             FindObjectOfType<SayLine1>().stopTalking();
             if (hit.collider != null && GameObject.FindGameObjectsWithTag("Button").Length == 0) {
                 cancelInteraction();
