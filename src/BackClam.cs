@@ -392,9 +392,9 @@ public class BackClam : MonoBehaviour
         {
             if (Input.GetMouseButtonDown(0))
             {
-                Vector3 ray = Input.mousePosition;
+                Vector3 mousePos = Input.mousePosition;
                 // Distance from the camera that ScreenToWorldPoint uses for the clicked point.
-                ray.z = 10;
+                mousePos.z = 10;
 
                 // A click while standing in an active dialogue, with no Button-tagged objects
                 // present, advances the dialogue instead of moving.
@@ -477,24 +477,24 @@ public class BackClam : MonoBehaviour
                 {
                     // This branch also runs while walking, so a new click retargets mid-walk; only
                     // clicks more than 2.9 units below the drawer count as floor clicks.
-                    if (Camera.main.ScreenToWorldPoint(ray).y < drawer.transform.position.y - 2.9)
+                    if (Camera.main.ScreenToWorldPoint(mousePos).y < drawer.transform.position.y - 2.9)
                     {
                         // Free movement is allowed only outside the scripted stages.
                         if (cutsceneID == 0 || cutsceneID == 12)
                         {
                             // Clamps x to [-3.5, 5]: a click at x = 7 targets 5, one at -10
                             // targets -3.5, and one at 1.2 targets 1.2.
-                            if (Camera.main.ScreenToWorldPoint(ray).x >= 5)
+                            if (Camera.main.ScreenToWorldPoint(mousePos).x >= 5)
                             {
                                 Destination = new Vector3(5, transform.position.y, transform.position.z);
                             }
-                            else if (Camera.main.ScreenToWorldPoint(ray).x <= -3.5)
+                            else if (Camera.main.ScreenToWorldPoint(mousePos).x <= -3.5)
                             {
                                 Destination = new Vector3(-3.5f, transform.position.y, transform.position.z);
                             }
                             else
                             {
-                                Destination = new Vector3(Camera.main.ScreenToWorldPoint(ray).x, transform.position.y, transform.position.z);
+                                Destination = new Vector3(Camera.main.ScreenToWorldPoint(mousePos).x, transform.position.y, transform.position.z);
                             }
 
                             lookAtDestination();

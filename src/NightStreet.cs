@@ -194,10 +194,10 @@ public class NightStreet : MonoBehaviour {
 
     //Movement of the player
     private void movePlayer() {
-        float speedX = speed * Time.deltaTime;
+        float step = speed * Time.deltaTime;
 
         if (Destination.x != transform.position.x) {
-            transform.position = Vector3.MoveTowards(transform.position, new Vector3(Destination.x, transform.position.y, transform.position.z), speedX);
+            transform.position = Vector3.MoveTowards(transform.position, new Vector3(Destination.x, transform.position.y, transform.position.z), step);
         }
     }
 
