@@ -24,7 +24,7 @@ public class BarClam1 : MonoBehaviour
     public GameObject joo;
     public GameObject gang;
 
-    [HeaderAttribute("Dialogues")]
+    [Header("Dialogues")]
     public Dialogue d1;
     public Dialogue d2;
     public Dialogue d3;
