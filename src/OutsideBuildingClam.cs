@@ -61,8 +61,8 @@ public class OutsideBuildingClam : MonoBehaviour
             {
                 if (-4.2 < transform.position.y)
                 {
-                    float Speed = speed * Time.deltaTime;
-                    transform.position = Vector3.MoveTowards(transform.position, new Vector3(transform.position.x, -4.2f, transform.position.z), Speed);
+                    float step = speed * Time.deltaTime;
+                    transform.position = Vector3.MoveTowards(transform.position, new Vector3(transform.position.x, -4.2f, transform.position.z), step);
                 }
                 if (transform.position.y < -4.1)
                 {

@@ -247,19 +247,19 @@ public class OutsideBuildingClam1 : MonoBehaviour
     {
         if (timer1 < Time.time)
         {
-            float i = UnityEngine.Random.Range(0, 10);
-            GameObject j;
-            if (i < 4)
+            float random = UnityEngine.Random.Range(0, 10);
+            GameObject car;
+            if (random < 4)
             {
-                j = Instantiate(car1, new Vector3(17, -0.36f, 0), Quaternion.identity);
+                car = Instantiate(car1, new Vector3(17, -0.36f, 0), Quaternion.identity);
             }
-            else if (i < 7)
+            else if (random < 7)
             {
-                j = Instantiate(car2, new Vector3(17, -0.36f, 0), Quaternion.identity);
+                car = Instantiate(car2, new Vector3(17, -0.36f, 0), Quaternion.identity);
             }
-            else if (i > 6)
+            else if (random > 6)
             {
-                j = Instantiate(car3, new Vector3(17, -0.36f, 0), Quaternion.identity);
+                car = Instantiate(car3, new Vector3(17, -0.36f, 0), Quaternion.identity);
 
             }
             timer1 = Time.time + UnityEngine.Random.Range(10, 20);

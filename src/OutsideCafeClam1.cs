@@ -100,8 +100,8 @@ public class OutsideCafeClam1 : MonoBehaviour
 
 	void walkUpAndDown()
 	{
-		float x = -5.11f + ((transform.position.x + 9f) / 9f * 1.8f);
-		transform.position = new Vector3(transform.position.x, x, transform.position.z);
+		float newY = -5.11f + ((transform.position.x + 9f) / 9f * 1.8f);
+		transform.position = new Vector3(transform.position.x, newY, transform.position.z);
 	}
 
 	private void layerMode()

@@ -29,7 +29,7 @@ public class RBackRoomClam : MonoBehaviour {
 
     private Inventory inv;
 
-    private GameObject[] g;
+    private GameObject[] examineObjects;
 
     private bool ready = false;
 
@@ -63,7 +63,7 @@ public class RBackRoomClam : MonoBehaviour {
         lookAtDestination();
         resetEmotion();
         anim.SetBool("Sitting", false);
-        g = GameObject.FindGameObjectsWithTag("EXAMINE");
+        examineObjects = GameObject.FindGameObjectsWithTag("EXAMINE");
         
     }
 	
@@ -71,13 +71,13 @@ public class RBackRoomClam : MonoBehaviour {
 	void Update () {
         if (endDialDone == 0)
         {
-            for (int i = 0; i < g.Length; i++)
+            for (int i = 0; i < examineObjects.Length; i++)
             {
-                if (g[i].GetComponent<RBackInteractable>().interactedWith && i == g.Length-1)
+                if (examineObjects[i].GetComponent<RBackInteractable>().interactedWith && i == examineObjects.Length-1)
                 {
                     endDialDone = 1;
                 }
-                else if (!g[i].GetComponent<RBackInteractable>().interactedWith)
+                else if (!examineObjects[i].GetComponent<RBackInteractable>().interactedWith)
                 {
                     break;
                 }
