@@ -133,8 +133,7 @@ public class OutsideCafeClam1 : MonoBehaviour
 						direction = interactable.direction;
 						if (interactable.gameObject.name == "Alley")
 						{
-							LevelManager lM = FindObjectOfType<LevelManager>();
-							lM.LoadScene("Box Alley");
+							FindObjectOfType<LevelManager>().LoadScene("Box Alley");
 						}
 						else if (!interactable.dialogueChoices)
 						{

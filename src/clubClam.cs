@@ -285,8 +285,7 @@ public class clubClam : MonoBehaviour
                 if (dMan.dText.text == "... Alright, hurry on in.")
                 {
                     print("myello");
-                    Inventory temp = FindObjectOfType<Inventory>();
-                    temp.destroyItem("Sandbag");
+                    FindObjectOfType<Inventory>().destroyItem("Sandbag");
                     FindObjectOfType<Alert>().Text.text = "You bribe Ted with a Sandbag.";
                     FindObjectOfType<Alert>().Play();
                     goAhead();
@@ -294,8 +293,7 @@ public class clubClam : MonoBehaviour
                 if (dMan.dText.text == "..... Alright, hurry on in.")
                 {
                     print("yello");
-                    Inventory temp = FindObjectOfType<Inventory>();
-                    temp.destroyItem("Tiny Rock Cloth Container");
+                    FindObjectOfType<Inventory>().destroyItem("Tiny Rock Cloth Container");
                     FindObjectOfType<Alert>().Text.text = "You bribe Ted with a Tiny Rock Cloth Container.";
                     FindObjectOfType<Alert>().Play();
                     goAhead();
