@@ -100,8 +100,8 @@ public class OutsideCafeClam1 : MonoBehaviour
 
 	void walkUpAndDown()
 	{
-		float x = -5.11f + ((transform.position.x + 9f) / 9f * 1.8f);
-		transform.position = new Vector3(transform.position.x, x, transform.position.z);
+		float newY = -5.11f + ((transform.position.x + 9f) / 9f * 1.8f);
+		transform.position = new Vector3(transform.position.x, newY, transform.position.z);
 	}
 
 	private void layerMode()
@@ -133,8 +133,7 @@ public class OutsideCafeClam1 : MonoBehaviour
 						direction = interactable.direction;
 						if (interactable.gameObject.name == "Alley")
 						{
-							LevelManager lM = FindObjectOfType<LevelManager>();
-							lM.LoadScene("Box Alley");
+							FindObjectOfType<LevelManager>().LoadScene("Box Alley");
 						}
 						else if (!interactable.dialogueChoices)
 						{
