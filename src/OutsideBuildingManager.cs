@@ -152,15 +152,15 @@ public class OutsideBuildingManager : MonoBehaviour
 					{
 					// The volume scale is random between 1 and 2; the player's voice centres on
 					// pitch 1 and the NPC's on NPCPitch.
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = 1f + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 					else
 					{
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 				}
 			}

@@ -141,15 +141,15 @@ public class OutsideBuildingManager1 : MonoBehaviour
 					{
 					// The volume scale is picked between 1 and 2, and the pitch is centred on 1
 					// for the player or on NPCPitch for the NPC.
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = 1f + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 					else
 					{
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 				}
 			}

@@ -116,15 +116,15 @@ public class OutsideCafeManager : MonoBehaviour
                 {
                     if (player)
                     {
-                        float tempFloat = UnityEngine.Random.Range(1f, 2f);
+                        float vol = UnityEngine.Random.Range(1f, 2f);
                         source.pitch = 1 + UnityEngine.Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, tempFloat);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                     else
                     {
-                        float tempFloat2 = UnityEngine.Random.Range(1f, 2f);
+                        float vol = UnityEngine.Random.Range(1f, 2f);
                         source.pitch = NPCPitch + UnityEngine.Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, tempFloat2);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
             }

@@ -129,9 +129,9 @@ public class RestaurantManager : MonoBehaviour
 
 
                     // Random volume scale between 1 and 2 for this one shot.
-                    var a = Random.Range(1f, 2f);
+                    var vol = Random.Range(1f, 2f);
                     source.pitch = currentPitch + Random.Range(-funkiness, funkiness);
-                    source.PlayOneShot(talkNoise, a);
+                    source.PlayOneShot(talkNoise, vol);
                 }
             }
 

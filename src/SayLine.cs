@@ -124,15 +124,15 @@ public class SayLine : MonoBehaviour
 				{
 					if(player == true)
 					{
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = 1f + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 					else
 					{
-					float f = Random.Range(1f, 2f);
+					float vol = Random.Range(1f, 2f);
 					source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-					source.PlayOneShot(talkNoise, f);
+					source.PlayOneShot(talkNoise, vol);
 					}
 				}
 			}

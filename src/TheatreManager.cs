@@ -134,14 +134,14 @@ public class TheatreManager : MonoBehaviour {
                     //pick a random noise pitch and player a sound accordingly
                     if(player){
 
-                        float noiseChance = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = 1f + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, noiseChance); 
+                        source.PlayOneShot(talkNoise, vol); 
                     }else {
                         
-                        float noiseChance = Random.Range(1f, 2f);
+                        float vol = Random.Range(1f, 2f);
                         source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-                        source.PlayOneShot(talkNoise, noiseChance);
+                        source.PlayOneShot(talkNoise, vol);
                     }
                 }
             }

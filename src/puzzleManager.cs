@@ -133,15 +133,15 @@ public class puzzleManager : MonoBehaviour
                         {
                             // Volume is random between 1 and 2 for each blip, so repeated blips do
                             // not sound the same.
-                            float randomSound = Random.Range(1f, 2f);
+                            float vol = Random.Range(1f, 2f);
                             source.pitch = 1 + Random.Range(-funkiness, funkiness);
-                            source.PlayOneShot(talkNoise, randomSound);
+                            source.PlayOneShot(talkNoise, vol);
                         }
                         else
                         {
-                            float randomSound = Random.Range(1f, 2f);
+                            float vol = Random.Range(1f, 2f);
                             source.pitch = NPCPitch + Random.Range(-funkiness, funkiness);
-                            source.PlayOneShot(talkNoise, randomSound);
+                            source.PlayOneShot(talkNoise, vol);
                         }
                     }
                 }
