@@ -223,9 +223,9 @@ public class RestaurantManager : MonoBehaviour
     /// when the sentence is built, so a tag midway through a sentence takes effect before any of it
     /// is typed.
     /// </summary>
-    public void checkChar(char i)
+    public void checkChar(char code)
     {
-        switch (i)
+        switch (code)
         {
             //Shot Switch
             case 'x':
