@@ -129,9 +129,9 @@ public class RestaurantManager : MonoBehaviour
 
 
                     // Random volume scale between 1 and 2 for this one shot.
-                    var a = Random.Range(1f, 2f);
+                    var vol = Random.Range(1f, 2f);
                     source.pitch = currentPitch + Random.Range(-funkiness, funkiness);
-                    source.PlayOneShot(talkNoise, a);
+                    source.PlayOneShot(talkNoise, vol);
                 }
             }
 
@@ -223,9 +223,9 @@ public class RestaurantManager : MonoBehaviour
     /// when the sentence is built, so a tag midway through a sentence takes effect before any of it
     /// is typed.
     /// </summary>
-    public void checkChar(char i)
+    public void checkChar(char code)
     {
-        switch (i)
+        switch (code)
         {
             //Shot Switch
             case 'x':
