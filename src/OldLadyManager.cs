@@ -76,7 +76,7 @@ public class OldLadyManager : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
         // Looked up every frame, because typeWriter writes the player's emotion to it.
-        clamMan = FindObjectOfType(typeof(OldLadyMain)) as OldLadyMain;
+        clamMan = FindObjectOfType<OldLadyMain>();
         if (dialogueActive) {
             typeWriter();
         }
