@@ -63,7 +63,7 @@ public class BarInteractable : MonoBehaviour
         {
             Vector3 mousePosition = Input.mousePosition;
             mousePosition.z = 10;
-            p = Instantiate(popupText, (Vector3)RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePosition)), Quaternion.identity) as GameObject;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePosition)), Quaternion.identity);
 
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = "" + this.gameObject.name;
@@ -80,7 +80,7 @@ public class BarInteractable : MonoBehaviour
                 {
                     Vector3 mousePosition = Input.mousePosition;
                     mousePosition.z = 10;
-                    p.transform.position = (Vector3)RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(mousePosition).x,
+                    p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(mousePosition).x,
                         Camera.main.ScreenToWorldPoint(mousePosition).y + 0.1f, Camera.main.ScreenToWorldPoint(mousePosition).z));
                 }
             }

@@ -70,7 +70,7 @@ public class EndInteractable : MonoBehaviour {
 
             Vector2 objectPos = Camera.main.WorldToScreenPoint(Camera.main.ScreenToWorldPoint(p3));
 
-            p = (GameObject)Instantiate(popupText, objectPos, Quaternion.identity);
+            p = Instantiate(popupText, objectPos, Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = ""+gameObject.name;
         }

@@ -60,7 +60,7 @@ public class Interactable : MonoBehaviour
         {
             Vector3 mousePosition = Input.mousePosition;
             mousePosition.z = 10f;
-            p = Instantiate(popupText, (Vector3)RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePosition)), Quaternion.identity);
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePosition)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = "" + gameObject.name;
         }

@@ -49,7 +49,7 @@ public class NightCafeInteractable : MonoBehaviour{
         {
             Vector3 target = Input.mousePosition;
             target.z = 10;
-            p = (GameObject)Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(target)), Quaternion.identity);
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(target)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = "" + this.gameObject.name;
         }
