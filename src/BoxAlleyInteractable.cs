@@ -278,8 +278,7 @@ public class BoxAlleyInteractable : MonoBehaviour
 
             scrollPanel.GetComponent<Image>().enabled = true;
 
-            Vector2 temp = new Vector2(0, 1);
-            scrollPanel.GetComponent<ScrollRect>().normalizedPosition = temp;
+            scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
 
             
             GameObject g = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];

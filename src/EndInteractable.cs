@@ -82,8 +82,7 @@ public class EndInteractable : MonoBehaviour {
             p3.z = 10;
 
             Vector3 p4 = Camera.main.ScreenToWorldPoint(p3);
-            Vector3 p5 = new Vector3(p4.x, p4.y + 0.1f, p4.z);
-            Vector2 objectPos = Camera.main.WorldToScreenPoint(p5);
+            Vector2 objectPos = Camera.main.WorldToScreenPoint(new Vector3(p4.x, p4.y + 0.1f, p4.z));
 
             p.transform.position = objectPos;
         }
