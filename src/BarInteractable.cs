@@ -304,9 +304,9 @@ public class BarInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            var x = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < x.Count; i++)
-                x[i].SetActive(false);
+            var buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
+                buttons[i].SetActive(false);
         }
     }
 

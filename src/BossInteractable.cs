@@ -338,11 +338,11 @@ public class BossInteractable : MonoBehaviour {
     {
         if(scrollObject != null)
         {
-            List<GameObject> amunt = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
 
-            for (int o = 0; o < amunt.Count; o++)
+            for (int o = 0; o < buttons.Count; o++)
             {
-                amunt[o].SetActive(false);
+                buttons[o].SetActive(false);
             }
         }
         

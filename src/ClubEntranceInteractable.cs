@@ -329,11 +329,11 @@ public class ClubEntranceInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> Ids = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < Ids.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
 
-                Ids[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
             
         }

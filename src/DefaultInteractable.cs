@@ -296,10 +296,10 @@ public class DefaultInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> g = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < g.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
-                g[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }

@@ -270,10 +270,10 @@ public class NightCafeInteractable : MonoBehaviour{
     {
         if(scrollObject != null)
         {
-            List<GameObject> g = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int j = 0; j < g.Count; j++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int j = 0; j < buttons.Count; j++)
             {
-                g[j].SetActive(false);
+                buttons[j].SetActive(false);
             }
         }
     }
