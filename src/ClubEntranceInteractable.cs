@@ -281,15 +281,15 @@ public class ClubEntranceInteractable : MonoBehaviour
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
 
             
-            GameObject g = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            g.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
 
-            g.SetActive(true);
-            g.GetComponentInChildren<Text>().text = "" + t;
-            g.GetComponent<Button>().onClick.RemoveAllListeners();
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityEngine.Events.UnityAction action = delegate { onButtonClicked(id, i); };
 
-            g.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
             int lastButtonAdded = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)

@@ -258,13 +258,13 @@ public class DefaultInteractable : MonoBehaviour
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject gO = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            gO.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            gO.SetActive(true);
-            gO.GetComponentInChildren<Text>().text = "" + t;
-            gO.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityAction dialogueChoice = () => { onButtonClicked(id, i); };
-            gO.GetComponent<Button>().onClick.AddListener(dialogueChoice);
+            button.GetComponent<Button>().onClick.AddListener(dialogueChoice);
             //EXPAND CANVAS
             int activeCount = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)

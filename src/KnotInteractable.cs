@@ -340,18 +340,18 @@ ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject card = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            card.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            card.SetActive(true);
-            card.GetComponentInChildren<Text>().text = "" + t;
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
 
-            card.GetComponent<Button>().onClick.RemoveAllListeners();
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityEngine.Events.UnityAction action =
                                                () =>
                                                {
                                                    onButtonClicked(id, i);
                                                };
-            card.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
             int count = 0;
             //finds the count of active buttons

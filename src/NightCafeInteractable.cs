@@ -229,16 +229,16 @@ public class NightCafeInteractable : MonoBehaviour{
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0.0f, 1.0f);
-            GameObject g = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            g.GetComponent<Image>().color = new Color(0.0f, 0.0f, 0.0f, a);
-            g.SetActive(true);
-            g.GetComponentInChildren<Text>().text = "" + t;
-            g.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0.0f, 0.0f, 0.0f, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityEngine.Events.UnityAction action = () =>
             {
                 onButtonClicked(id, i);
             };
-            g.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
             int count = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
