@@ -291,16 +291,16 @@ public class BoxAlleyInteractable : MonoBehaviour
 
             button.GetComponent<Button>().onClick.AddListener(action);
 
-            int lastButtonAdded = 0;
+            int numOfButtons = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf == true)
                 {
-                    lastButtonAdded++;
+                    numOfButtons++;
                 }
             }
 
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, lastButtonAdded * (GameObject.FindGameObjectsWithTag("Button")[lastButtonAdded - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 	void onButtonClicked(string id, int i)

@@ -238,16 +238,16 @@ public class CubicleInteractable : MonoBehaviour
             b.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityEngine.Events.UnityAction action = () => onButtonClicked(id, i);
             b.GetComponent<Button>().onClick.AddListener(action);
-            int j = 0;
+            int numOfButtons = 0;
             for (int z = 0; z < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; z++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[z].activeSelf)
                 {
-                    j++;
+                    numOfButtons++;
                 }
 
             }
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, j * (GameObject.FindGameObjectsWithTag("Button")[j - 1].GetComponent<RectTransform>().rect.height * 2));//place on screen
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));//place on screen
         }
 
     }
