@@ -61,9 +61,9 @@ public class DefaultInteractable : MonoBehaviour
         if (popupText == null || GameObject.FindGameObjectsWithTag("Button").Length > 0)
             return;
         //generate popup button
-        Vector3 targetPos = Input.mousePosition;
-        targetPos.z = 10;
-        p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(targetPos)), Quaternion.identity);
+        Vector3 mousePos = Input.mousePosition;
+        mousePos.z = 10;
+        p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity);
         p.transform.SetParent(FindObjectOfType<Canvas>().transform);
         p.GetComponent<Text>().text = "" + gameObject.name;
 
@@ -74,9 +74,9 @@ public class DefaultInteractable : MonoBehaviour
         //follow mouse
         if (popupText == null || GameObject.FindGameObjectsWithTag("Button").Length > 0 || p == null)
             return;
-        Vector3 targetPos = Input.mousePosition;
-        targetPos.z = 10;
-        p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(targetPos).x, Camera.main.ScreenToWorldPoint(targetPos).y+0.1f, Camera.main.ScreenToWorldPoint(targetPos).z));
+        Vector3 mousePos = Input.mousePosition;
+        mousePos.z = 10;
+        p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(mousePos).x, Camera.main.ScreenToWorldPoint(mousePos).y+0.1f, Camera.main.ScreenToWorldPoint(mousePos).z));
 
     }
 

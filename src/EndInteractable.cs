@@ -65,10 +65,10 @@ public class EndInteractable : MonoBehaviour {
 
     private void OnMouseEnter() {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0) {
-            Vector3 p3 = Input.mousePosition;
-            p3.z = 10;
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
 
-            Vector2 objectPos = Camera.main.WorldToScreenPoint(Camera.main.ScreenToWorldPoint(p3));
+            Vector2 objectPos = Camera.main.WorldToScreenPoint(Camera.main.ScreenToWorldPoint(mousePos));
 
             p = Instantiate(popupText, objectPos, Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
@@ -78,11 +78,11 @@ public class EndInteractable : MonoBehaviour {
 
     private void OnMouseOver() {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0 && p != null) {
-            Vector3 p3 = Input.mousePosition;
-            p3.z = 10;
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
 
-            Vector3 p4 = Camera.main.ScreenToWorldPoint(p3);
-            Vector2 objectPos = Camera.main.WorldToScreenPoint(new Vector3(p4.x, p4.y + 0.1f, p4.z));
+            Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(mousePos);
+            Vector2 objectPos = Camera.main.WorldToScreenPoint(new Vector3(mouseWorldPos.x, mouseWorldPos.y + 0.1f, mouseWorldPos.z));
 
             p.transform.position = objectPos;
         }

@@ -91,12 +91,12 @@ public class KnotInteractable : MonoBehaviour
             if (GameObject.FindGameObjectsWithTag("Button").Length == 0)
             {
 
-                Vector3 mouseWorldPos = Input.mousePosition;
-                mouseWorldPos.z = 10;
+                Vector3 mousePos = Input.mousePosition;
+                mousePos.z = 10;
                 p =
                 Instantiate(popupText, RectTransformUtility.
                 WorldToScreenPoint(Camera.main, Camera.main.
-                ScreenToWorldPoint(mouseWorldPos)), Quaternion.identity);
+                ScreenToWorldPoint(mousePos)), Quaternion.identity);
 
 
                 p.transform.SetParent(FindObjectOfType<Canvas>().transform);
@@ -114,16 +114,16 @@ public class KnotInteractable : MonoBehaviour
             {
                 if (p != null)
                 {
-                    Vector3 mouseWorldPos = Input.mousePosition;
-                    mouseWorldPos.z = 10;
+                    Vector3 mousePos = Input.mousePosition;
+                    mousePos.z = 10;
                     p.transform.position = RectTransformUtility.WorldToScreenPoint(
                         Camera.main,
                         new Vector3(
                             Camera.main.
-ScreenToWorldPoint(mouseWorldPos).x,
+ScreenToWorldPoint(mousePos).x,
                             Camera.main.
-ScreenToWorldPoint(mouseWorldPos).y + 0.1f,
-                            Camera.main.ScreenToWorldPoint(mouseWorldPos).z));
+ScreenToWorldPoint(mousePos).y + 0.1f,
+                            Camera.main.ScreenToWorldPoint(mousePos).z));
                 }
             }
         }

@@ -47,9 +47,9 @@ public class NightCafeInteractable : MonoBehaviour{
     {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0)
         {
-            Vector3 target = Input.mousePosition;
-            target.z = 10;
-            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(target)), Quaternion.identity);
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
+            p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = "" + this.gameObject.name;
         }
@@ -58,19 +58,19 @@ public class NightCafeInteractable : MonoBehaviour{
     {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0 && p != null)
         {
-            Vector3 target = Input.mousePosition;
-            target.z = 10;
-            if (Camera.main.ScreenToWorldPoint(target).x > 19.0f)
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
+            if (Camera.main.ScreenToWorldPoint(mousePos).x > 19.0f)
             {
-                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(19.0f, Camera.main.ScreenToWorldPoint(target).y + 0.1f, Camera.main.ScreenToWorldPoint(target).z));
+                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(19.0f, Camera.main.ScreenToWorldPoint(mousePos).y + 0.1f, Camera.main.ScreenToWorldPoint(mousePos).z));
             }
-            else if (Camera.main.ScreenToWorldPoint(target).x < -6.4)
+            else if (Camera.main.ScreenToWorldPoint(mousePos).x < -6.4)
             {
-                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(-6.4f, Camera.main.ScreenToWorldPoint(target).y + 0.1f, Camera.main.ScreenToWorldPoint(target).z));
+                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(-6.4f, Camera.main.ScreenToWorldPoint(mousePos).y + 0.1f, Camera.main.ScreenToWorldPoint(mousePos).z));
             }
             else
             {
-                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(target).x, Camera.main.ScreenToWorldPoint(target).y + 0.1f, Camera.main.ScreenToWorldPoint(target).z));
+                p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(mousePos).x, Camera.main.ScreenToWorldPoint(mousePos).y + 0.1f, Camera.main.ScreenToWorldPoint(mousePos).z));
             }
         }
     }
