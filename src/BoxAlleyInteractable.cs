@@ -278,30 +278,29 @@ public class BoxAlleyInteractable : MonoBehaviour
 
             scrollPanel.GetComponent<Image>().enabled = true;
 
-            Vector2 temp = new Vector2(0, 1);
-            scrollPanel.GetComponent<ScrollRect>().normalizedPosition = temp;
+            scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
 
             
-            GameObject g = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            g.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
 
-            g.SetActive(true);
-            g.GetComponentInChildren<Text>().text = "" + t;
-            g.GetComponent<Button>().onClick.RemoveAllListeners();
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityEngine.Events.UnityAction action = delegate { onButtonClicked(id, i); };
 
-            g.GetComponent<Button>().onClick.AddListener(action);
+            button.GetComponent<Button>().onClick.AddListener(action);
 
-            int lastButtonAdded = 0;
+            int numOfButtons = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
             {
                 if (scrollObject.GetComponent<ScrollObjectScript>().Buttons[j].activeSelf == true)
                 {
-                    lastButtonAdded++;
+                    numOfButtons++;
                 }
             }
 
-            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, lastButtonAdded * (GameObject.FindGameObjectsWithTag("Button")[lastButtonAdded - 1].GetComponent<RectTransform>().rect.height * 2));
+            scrollObject.GetComponent<RectTransform>().sizeDelta = new Vector2(scrollObject.GetComponent<RectTransform>().rect.width, numOfButtons * (GameObject.FindGameObjectsWithTag("Button")[numOfButtons - 1].GetComponent<RectTransform>().rect.height * 2));
         }
     }
 	void onButtonClicked(string id, int i)
@@ -330,11 +329,11 @@ public class BoxAlleyInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> Ids = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < Ids.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
 
-                Ids[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
             
         }

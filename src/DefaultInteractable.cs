@@ -61,9 +61,9 @@ public class DefaultInteractable : MonoBehaviour
         if (popupText == null || GameObject.FindGameObjectsWithTag("Button").Length > 0)
             return;
         //generate popup button
-        Vector3 targetPos = Input.mousePosition;
-        targetPos.z = 10;
-        p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(targetPos)), Quaternion.identity);
+        Vector3 mousePos = Input.mousePosition;
+        mousePos.z = 10;
+        p = Instantiate(popupText, RectTransformUtility.WorldToScreenPoint(Camera.main, Camera.main.ScreenToWorldPoint(mousePos)), Quaternion.identity);
         p.transform.SetParent(FindObjectOfType<Canvas>().transform);
         p.GetComponent<Text>().text = "" + gameObject.name;
 
@@ -74,9 +74,9 @@ public class DefaultInteractable : MonoBehaviour
         //follow mouse
         if (popupText == null || GameObject.FindGameObjectsWithTag("Button").Length > 0 || p == null)
             return;
-        Vector3 targetPos = Input.mousePosition;
-        targetPos.z = 10;
-        p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(targetPos).x, Camera.main.ScreenToWorldPoint(targetPos).y+0.1f, Camera.main.ScreenToWorldPoint(targetPos).z));
+        Vector3 mousePos = Input.mousePosition;
+        mousePos.z = 10;
+        p.transform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, new Vector3(Camera.main.ScreenToWorldPoint(mousePos).x, Camera.main.ScreenToWorldPoint(mousePos).y+0.1f, Camera.main.ScreenToWorldPoint(mousePos).z));
 
     }
 
@@ -258,13 +258,13 @@ public class DefaultInteractable : MonoBehaviour
         {
             scrollPanel.GetComponent<Image>().enabled = true;
             scrollPanel.GetComponent<ScrollRect>().normalizedPosition = new Vector2(0, 1);
-            GameObject gO = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
-            gO.GetComponent<Image>().color = new Color(0, 0, 0, a);
-            gO.SetActive(true);
-            gO.GetComponentInChildren<Text>().text = "" + t;
-            gO.GetComponent<Button>().onClick.RemoveAllListeners();
+            GameObject button = scrollObject.GetComponent<ScrollObjectScript>().Buttons[buttonID];
+            button.GetComponent<Image>().color = new Color(0, 0, 0, a);
+            button.SetActive(true);
+            button.GetComponentInChildren<Text>().text = "" + t;
+            button.GetComponent<Button>().onClick.RemoveAllListeners();
             UnityAction dialogueChoice = () => { onButtonClicked(id, i); };
-            gO.GetComponent<Button>().onClick.AddListener(dialogueChoice);
+            button.GetComponent<Button>().onClick.AddListener(dialogueChoice);
             //EXPAND CANVAS
             int activeCount = 0;
             for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript>().Buttons.Count; j++)
@@ -296,10 +296,10 @@ public class DefaultInteractable : MonoBehaviour
     {
         if (scrollObject != null)
         {
-            List<GameObject> g = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
-            for (int i = 0; i < g.Count; i++)
+            List<GameObject> buttons = scrollObject.GetComponent<ScrollObjectScript>().Buttons;
+            for (int i = 0; i < buttons.Count; i++)
             {
-                g[i].SetActive(false);
+                buttons[i].SetActive(false);
             }
         }
     }

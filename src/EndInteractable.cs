@@ -65,12 +65,12 @@ public class EndInteractable : MonoBehaviour {
 
     private void OnMouseEnter() {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0) {
-            Vector3 p3 = Input.mousePosition;
-            p3.z = 10;
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
 
-            Vector2 objectPos = Camera.main.WorldToScreenPoint(Camera.main.ScreenToWorldPoint(p3));
+            Vector2 objectPos = Camera.main.WorldToScreenPoint(Camera.main.ScreenToWorldPoint(mousePos));
 
-            p = (GameObject)Instantiate(popupText, objectPos, Quaternion.identity);
+            p = Instantiate(popupText, objectPos, Quaternion.identity);
             p.transform.SetParent(FindObjectOfType<Canvas>().transform);
             p.GetComponent<Text>().text = ""+gameObject.name;
         }
@@ -78,12 +78,11 @@ public class EndInteractable : MonoBehaviour {
 
     private void OnMouseOver() {
         if (popupText != null && GameObject.FindGameObjectsWithTag("Button").Length == 0 && p != null) {
-            Vector3 p3 = Input.mousePosition;
-            p3.z = 10;
+            Vector3 mousePos = Input.mousePosition;
+            mousePos.z = 10;
 
-            Vector3 p4 = Camera.main.ScreenToWorldPoint(p3);
-            Vector3 p5 = new Vector3(p4.x, p4.y + 0.1f, p4.z);
-            Vector2 objectPos = Camera.main.WorldToScreenPoint(p5);
+            Vector3 mouseWorldPos = Camera.main.ScreenToWorldPoint(mousePos);
+            Vector2 objectPos = Camera.main.WorldToScreenPoint(new Vector3(mouseWorldPos.x, mouseWorldPos.y + 0.1f, mouseWorldPos.z));
 
             p.transform.position = objectPos;
         }
