@@ -153,7 +153,12 @@ public class NightBuildingInteractable : MonoBehaviour {
 					}
 				} else {
 					for (int i = 0; i < d.GetNode (DialogueID.ToString ()).options.Length; i++) {
-						createButton (d.GetNode (DialogueID.ToString ()).options [i].link, d.GetNode (DialogueID.ToString ()).options [i].text [0], i, i, 0.9f);
+						for (int j = 0; j < scrollObject.GetComponent<ScrollObjectScript> ().Buttons.Count; j++) {
+							if (!scrollObject.GetComponent<ScrollObjectScript> ().Buttons [j].activeSelf) {
+								createButton (d.GetNode (DialogueID.ToString ()).options [i].link, d.GetNode (DialogueID.ToString ()).options [i].text [0], i, j, 0.9f);
+								break;
+							}
+						}
 					}
 				}
 

@@ -190,7 +190,14 @@ public class OutsideCafeInteractable1 : MonoBehaviour
 				{
 					for (int i = 0; i < d.GetNode(DialogueID.ToString()).options.Length; i++)
 					{
-						createButton (d.GetNode (DialogueID.ToString ()).options [i].link, d.GetNode (DialogueID.ToString ()).options [i].text [0], i, i, .9f);
+						for (int k = 0; k < scrollObject.GetComponent<ScrollObjectScript> ().Buttons.Count; k++)
+						{
+							if (!scrollObject.GetComponent<ScrollObjectScript> ().Buttons [k].activeSelf)
+							{
+								createButton (d.GetNode (DialogueID.ToString ()).options [i].link, d.GetNode (DialogueID.ToString ()).options [i].text [0], i, k, .9f);
+								break;
+							}
+						}
 					}
 				}
 			}
